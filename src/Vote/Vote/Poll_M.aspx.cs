@@ -12,8 +12,6 @@ using System.Data.SqlClient;
 
 
 
-using DNTCMS.BLL;
-using DNTCMS.DAL;
 
 
 
