@@ -60,7 +60,7 @@ http {
   }
 }
 CONF
-  nginx -c "$RUN_DIR/$1-nginx.conf" -g "daemon off;" 2>>"$RUN_DIR/$1-nginx.log" &
+  nginx -c "$RUN_DIR/$1-nginx.conf" -g "daemon off;" >>"$RUN_DIR/$1-nginx.log" 2>&1 &
   echo $! >"$RUN_DIR/$1-nginx.pid"
   for i in $(seq 120); do
     code=$(curl -s -o /dev/null -w '%{http_code}' "http://127.0.0.1:$3/" || true)

@@ -34,7 +34,7 @@ public class Stack : IDisposable
         if (!Directory.Exists(from)) return;
         Process.Start("cp", $"-r \"{from}\" \"{to}\"").WaitForExit();
         var config = Path.Combine(to, "web.config");
-        File.WriteAllText(config, File.ReadAllText(config).Replace("127.0.0.1,1433;", $"127.0.0.1,{Port + 2};"));
+        if (File.Exists(config)) File.WriteAllText(config, File.ReadAllText(config).Replace("127.0.0.1,1433;", $"127.0.0.1,{Port + 2};"));
     }
 
     void Run(string arg)
