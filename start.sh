@@ -32,7 +32,7 @@ su postgres -c "psql -qtAc \"select 1 from pg_roles where rolname='sqlstub'\"" |
 # 2. The SQL Server stand-in
 STUB="dotnet $ROOT/stubs/SqlServer/bin/Debug/net10.0/SqlServer.dll --port $SQL_PORT --db-prefix \"$DB_PREFIX\""
 [ -f "$POLL_DIR/poll.sql" ] && eval "$STUB --run-sql \"$POLL_DIR/poll.sql\" --database poll" >"$RUN_DIR/poll-sql.log"
-eval "$STUB" >"$RUN_DIR/sqlserver.log" 2>&1 &
+eval "exec $STUB" >"$RUN_DIR/sqlserver.log" 2>&1 &
 echo $! >"$RUN_DIR/sqlserver.pid"
 
 # 3. and 4. fastcgi-mono-server4 for each site, nginx passing every request to it

@@ -43,9 +43,10 @@ namespace Common
             context.Response.Redirect(context.Request.Url.PathAndQuery);
         }
 
+        /// <summary>Read from the file: Mono keeps the old AppSettings after UpdateWebconfig (no app restart).</summary>
         public static string GetWebconfig(string key)
         {
-            return WebConfigurationManager.AppSettings[key];
+            return WebConfigurationManager.OpenWebConfiguration("~").AppSettings.Settings[key]?.Value;
         }
 
         public static void UpdateWebconfig(string key, string value)
@@ -53,7 +54,6 @@ namespace Common
             var config = WebConfigurationManager.OpenWebConfiguration("~");
             config.AppSettings.Settings[key].Value = value;
             config.Save();
-            ConfigurationManager.RefreshSection("appSettings");
         }
 
         public static DataSet Readxml(string path)

@@ -22,6 +22,7 @@ public class Stack : IDisposable
 
     public Stack()
     {
+        Directory.CreateDirectory(Dir);
         Copy(Path.Combine(Root, "src/Vote"), Site);
         Copy(Path.Combine(Root, "examples/Poll"), Path.Combine(Dir, "poll"));
         Run("start");

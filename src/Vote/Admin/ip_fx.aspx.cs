@@ -96,7 +96,7 @@ namespace Vote.Admin
 
             if (txt_ip.Text != "")
             {
-                sql += " and ip like '%" + txt_ip.Text.Replace("'", "''") + "%' ";
+                sql += " and voteip like '%" + txt_ip.Text.Replace("'", "''") + "%' ";
             }
 
             if (txt_dt1.Text != "")
