@@ -1,0 +1,146 @@
+using System;
+using System.Data.SqlClient;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using System.Net;
+using System.Net.Http;
+using System.Text.RegularExpressions;
+using Xunit;
+
+/// <summary>A1–A6: subjects, candidates and voters in the admin screens.</summary>
+[Collection("stack")]
+public class AdminSubjectTests
+{
+    static readonly string Key = Guid.NewGuid().ToString("N").Substring(0, 6);
+    static SqlParameter P(object v) => new SqlParameter("@p", v);
+    static int Subject(string name, int startDays) => Convert.ToInt32(Stack.Sql("insert into vote_subject(votename, starttime, endtime) values(@p, @s, @e) select SCOPE_IDENTITY()",
+        P(name), new SqlParameter("@s", DateTime.Now.AddDays(startDays)), new SqlParameter("@e", DateTime.Now.AddDays(startDays + 7))));
+    static string Send(string url, HttpContent form) =>
+        new HttpClient().PostAsync(Stack.Url + url, form).Result.Content.ReadAsStringAsync().Result;
+    static string[] Boxes(string page) => Regex.Matches(page, "name=\"(\\w+)\" class=\"txt\\d\"").Cast<Match>().Select(m => m.Groups[1].Value).ToArray();
+
+    static void Ajax(string t, string id, string name, string theme) => Send("Admin/ajax/vote_new.aspx", new FormUrlEncodedContent(new[] {
+        ("t", t), ("id", id), ("votename", name), ("starttime", "2024-01-01"), ("endtime", "2030-01-01"), ("voteby", "cookie"), ("counts", "2"),
+        ("law", "rules"), ("maxperperson", "1"), ("theme", theme), ("banner", ""), ("banner2", ""), ("isshowtitle", "1")
+    }.ToDictionary(f => f.Item1, f => f.Item2)));
+
+    [Fact]
+    public void A1_SubjectIsAddedAndEditedThroughAjax()
+    {
+        var b = new Browser();
+        Assert.Contains("save('add')", b.Get("Admin/Vote_New.aspx"));
+        var name = "A1 " + Key;
+        Ajax("add", "0", name, "red");
+        var id = Stack.Sql("select id from vote_subject where votename=@p", P(name)).ToString();
+        Assert.Contains("save('update')", b.Get("Admin/Vote_New.aspx?id=" + id));
+        Ajax("update", id, name, "blue");
+        Assert.Contains("\"theme\":\"blue\"", b.Get("Admin/ajax/vote_new.aspx?t=get&id=" + id));
+    }
+
+    [Fact]
+    public void A2_SubjectsAreSearchedSetCurrentAndDeleted()
+    {
+        int running = Subject("A2 " + Key + " now", -1), later = Subject("A2 " + Key + " later", 1);
+        var b = new Browser();
+        var page = b.Post(b.Get("Admin/Vote_Lists.aspx"), "btn_search", ("txt_key", "A2 " + Key));
+        Assert.Contains("投票进行中", page);
+        Assert.Contains("投票未开始", page);
+        var image = Regex.Match(page, "name=\"(gv1\\$ctl02\\$ImageButton1)\"").Groups[1].Value; // newest first: later
+        page = b.Post(page, "", (image + ".x", "1"), (image + ".y", "1"));
+        Assert.Equal(1, Stack.Sql("select iscurrent from vote_subject where id=" + later));
+        Assert.Contains("images/default.png", page);
+        page = b.Post(page, "$lb_delete", ("hf_ids", running.ToString()));
+        Assert.Equal(0, Stack.Sql("select count(*) from vote_subject where id=" + running));
+    }
+
+    [Fact]
+    public void A3_CandidateIsAddedEditedAndDeleted()
+    {
+        var sid = Subject("A3 " + Key, -1).ToString();
+        var name = "A3 " + Key;
+        var b = new Browser();
+        b.Post(b.Get("Admin/Vote_Candidate_New.aspx"), "btn_add", ("ddl_subject", sid), ("username", name), ("dept", "IT"), ("fm", "s.png"), ("intro", "hi"));
+        Assert.EndsWith("Vote_Candidate_Lists.aspx", b.Location.AbsolutePath);
+        var id = Stack.Sql("select id from vote_candidate where image_small='s.png' and username=@p and sid=" + sid, P(name));
+        b.Post(b.Get("Admin/Vote_Candidate_New.aspx?id=" + id), "btn_update", ("ddl_subject", sid), ("username", name + " 2"));
+        Assert.Equal(name + " 2", Stack.Sql("select username from vote_candidate where id=" + id));
+        b.Post(b.Get("Admin/Vote_Candidate_New.aspx?id=" + id), "deleteButton");
+        Assert.Null(Stack.Sql("select id from vote_candidate where id=" + id));
+    }
+
+    [Fact]
+    public void A4_CandidatesMoveUpAndDown()
+    {
+        var sid = Subject("A4 " + Key, -1);
+        Stack.Sql($"insert into vote_candidate(sid, username, orderid) values({sid}, 'A4 low', 1); insert into vote_candidate(sid, username, orderid) values({sid}, 'A4 high', 2)");
+        var low = Stack.Sql("select id from vote_candidate where username='A4 low' and sid=" + sid);
+        var b = new Browser();
+        string Order() => string.Concat(Regex.Matches(b.Post(b.Get("Admin/Vote_Candidate_Lists.aspx"), "$ddl_subject", ("ddl_subject", sid.ToString())),
+            "A4 (low|high)").Cast<Match>().Select(m => m.Groups[1].Value[0]));
+        Assert.Equal("hl", Order());
+        b.Get($"Admin/Vote_Candidate_Lists.aspx?t=up&sid={sid}&id={low}");
+        Assert.Equal("lh", Order());
+        b.Get($"Admin/Vote_Candidate_Lists.aspx?t=down&sid={sid}&id={low}");
+        Assert.Equal("hl", Order());
+    }
+
+    [Fact]
+    public void A5_UsersAreAddedSearchedAndDeleted()
+    {
+        var b = new Browser();
+        var page = b.Get("Admin/Vote_Users_Lists.aspx");
+        var box = Boxes(page);
+        page = b.Post(page, "btn_add", (box[0], "A5 " + Key), (box[1], "s5" + Key), (box[2], "dept5"), (box[3], "pw"));
+        page = b.Post(page, "btn_search", ("txt_key", "s5" + Key));
+        Assert.Contains("A5 " + Key, page);
+        var id = Stack.Sql("select id from vote_users where staffcode=@p", P("s5" + Key));
+        Assert.DoesNotContain("A5 " + Key, b.Post(page, "$lb_delete", ("hf_ids", id.ToString())));
+    }
+
+    [Fact]
+    public void A5_RowWithoutNameIsNotAdded()
+    {
+        var b = new Browser();
+        var page = b.Get("Admin/Vote_Users_Lists.aspx");
+        var box = Boxes(page);
+        b.Post(page, "btn_add", (box[1], "noname" + Key), (box[4], "A5b " + Key), (box[5], "named" + Key));
+        Assert.Equal(0, Stack.Sql("select count(*) from vote_users where staffcode=@p", P("noname" + Key)));
+        Assert.Equal(1, Stack.Sql("select count(*) from vote_users where staffcode=@p", P("named" + Key)));
+    }
+
+    [Fact]
+    public void A6_ExcelUploadAddsUsers()
+    {
+        var form = new MultipartFormDataContent();
+        foreach (Match m in Regex.Matches(new Browser().Get("Admin/Vote_Users_Imports.aspx"), "type=\"hidden\" name=\"(\\w+)\" id=\"\\w+\" value=\"([^\"]*)\""))
+            form.Add(new StringContent(WebUtility.HtmlDecode(m.Groups[2].Value)), m.Groups[1].Value);
+        form.Add(new StringContent("x"), "Button1");
+        form.Add(new ByteArrayContent(Xlsx(new[] { "姓名", "员工号", "部门", "密码" }, new[] { "A6 " + Key, "s6" + Key, "dept6", "pw" })), "fudExcel", "users.xlsx");
+        Assert.Contains("alert(", Send("Admin/Vote_Users_Imports.aspx", form));
+        Assert.Equal("A6 " + Key, Stack.Sql("select username from vote_users where staffcode=@p", P("s6" + Key)));
+    }
+
+    /// <summary>The smallest .xlsx that ExcelDataReader reads: workbook, its relations, one sheet of inline strings.</summary>
+    static byte[] Xlsx(params string[][] rows)
+    {
+        const string ns = "http://schemas.openxmlformats.org/";
+        var parts = new[] {
+            ("xl/workbook.xml", $"<workbook xmlns=\"{ns}spreadsheetml/2006/main\" xmlns:r=\"{ns}officeDocument/2006/relationships\"><sheets><sheet name=\"s\" sheetId=\"1\" r:id=\"r1\"/></sheets></workbook>"),
+            ("xl/_rels/workbook.xml.rels", $"<Relationships xmlns=\"{ns}package/2006/relationships\"><Relationship Id=\"r1\" Type=\"{ns}officeDocument/2006/relationships/worksheet\" Target=\"s.xml\"/></Relationships>"),
+            ("xl/s.xml", $"<worksheet xmlns=\"{ns}spreadsheetml/2006/main\"><sheetData>" + string.Concat(rows.Select(r =>
+                "<row>" + string.Concat(r.Select(v => $"<c t=\"inlineStr\"><is><t>{v}</t></is></c>")) + "</row>")) + "</sheetData></worksheet>")
+        };
+        var dir = Path.Combine(Path.GetTempPath(), "xlsx" + Key);
+        foreach (var (path, xml) in parts)
+        {
+            Directory.CreateDirectory(Path.GetDirectoryName(Path.Combine(dir, path)));
+            File.WriteAllText(Path.Combine(dir, path), xml);
+        }
+        ZipFile.CreateFromDirectory(dir, dir + ".xlsx");
+        var bytes = File.ReadAllBytes(dir + ".xlsx");
+        Directory.Delete(dir, true);
+        File.Delete(dir + ".xlsx");
+        return bytes;
+    }
+}
