@@ -699,7 +699,7 @@ namespace Microsoft
 				return;
 			}
 			// Create a connection.
-			SqlConnection connection = new SqlConnection("data source=pollserver.example\\POLLDB;initial catalog=Poll;persist security info=False;user id=sa;workstation id=webhost.example;packet size=4096");
+			SqlConnection connection = new SqlConnection(this.dbConnectionString ?? ConfigurationSettings.AppSettings[this.polldetails.ConnectionAppSettingKey]);
 			// Create a command object that will call the stored procedure.
 			SqlCommand command = new SqlCommand("IncrementPoll", connection);
 			// The type of the command is a stored proc.
