@@ -51,6 +51,7 @@ http {
   client_max_body_size 20m;
   server {
     listen 127.0.0.1:$3;
+    charset utf-8;
     location / {
       include /etc/nginx/fastcgi_params;
       fastcgi_param PATH_INFO "";

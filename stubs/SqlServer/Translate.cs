@@ -67,6 +67,7 @@ partial class Engine
             {
                 case T.UnicodeStringLiteral: x = x.Substring(1); break;
                 case T.Semicolon: case T.Clustered: case T.NonClustered: continue;
+                case T.Like: x = "ilike"; break;   // SQL Server's default collation ignores case
                 case T.Plus when (n < to && IsStr(t[n])) || IsStr(t[Prev(i)]): x = "||"; break;   // '%'+@key+'%'
                 case T.Top:
                     if (Is(n, T.LeftParenthesis)) { i = Close(n); limit = Sub(n + 1, i); } else { limit = t[n].Text; i = n; }

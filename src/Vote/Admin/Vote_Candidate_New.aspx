@@ -1,4 +1,4 @@
-<%@ Page Language="C#" AutoEventWireup="true" Inherits="Vote.Admin.Vote_Candidate_New" %>
+<%@ Page Language="C#" AutoEventWireup="true" ValidateRequest="false" Inherits="Vote.Admin.Vote_Candidate_New" %>
 <%@ Register TagPrefix="dc" Namespace="Dotnet.Controls" Assembly="Dotnet.Controls" %>
 <!DOCTYPE html>
 <html>
