@@ -7,22 +7,18 @@ partial class Engine
 {
     static readonly Dictionary<string, string> Types = new(StringComparer.OrdinalIgnoreCase)
     {
-        ["nvarchar"] = "varchar", ["nchar"] = "char", ["ntext"] = "text", ["datetime"] = "timestamp", ["datetime2"] = "timestamp",
-        ["smalldatetime"] = "timestamp", ["bit"] = "smallint", ["tinyint"] = "smallint", ["uniqueidentifier"] = "uuid",
-        ["money"] = "numeric(19,4)", ["image"] = "bytea", ["varbinary"] = "bytea",
+        ["nvarchar"] = "varchar", ["datetime"] = "timestamp",
     };
     // name → replacement; one ending in "()" replaces the whole call
     static readonly Dictionary<string, string> Funcs = new(StringComparer.OrdinalIgnoreCase)
     {
-        ["getdate"] = "localtimestamp()", ["sysdatetime"] = "localtimestamp()", ["scope_identity"] = "lastval()", ["newid"] = "gen_random_uuid()",
-        ["isnull"] = "coalesce", ["len"] = "length", ["object_id"] = "to_regclass",
+        ["getdate"] = "localtimestamp()", ["scope_identity"] = "lastval()",
     };
     static readonly Dictionary<string, string> Styles = new()
     {
-        ["120"] = "YYYY-MM-DD HH24:MI:SS", ["20"] = "YYYY-MM-DD HH24:MI:SS", ["121"] = "YYYY-MM-DD HH24:MI:SS.MS",
-        ["23"] = "YYYY-MM-DD", ["111"] = "YYYY/MM/DD", ["112"] = "YYYYMMDD", ["108"] = "HH24:MI:SS",
+        ["120"] = "YYYY-MM-DD HH24:MI:SS",
     };
-    static readonly HashSet<string> Hints = new(StringComparer.OrdinalIgnoreCase) { "nolock", "rowlock", "updlock", "readpast", "holdlock", "tablock", "tablockx", "xlock", "paglock", "readuncommitted" };
+    static readonly HashSet<string> Hints = new(StringComparer.OrdinalIgnoreCase) { "nolock" };
     const string SysObjects = "(select table_name::text as name, 'U'::text as type from information_schema.tables where table_schema='public' and table_type='BASE TABLE' and table_name<>'__procs') sysobjects";
 
     /// <summary>PostgreSQL text of a fragment; its variables become $n with their values in ps.</summary>
