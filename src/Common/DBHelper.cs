@@ -30,10 +30,10 @@ namespace Common
                 return cmd.ExecuteScalar();
         }
 
-        public DataSet ExeDataSet(string sql)
+        public DataSet ExeDataSet(string sql, params SqlParameter[] parameters)
         {
             var ds = new DataSet();
-            using (var cmd = Command(sql, null))
+            using (var cmd = Command(sql, parameters))
             using (cmd.Connection)
                 new SqlDataAdapter(cmd).Fill(ds);
             return ds;

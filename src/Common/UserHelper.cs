@@ -16,24 +16,21 @@ namespace Common
             }
         }
 
+        /// <summary>A column of the signed-in voter's vote_users row; null when nobody is signed in.</summary>
+        static object Lookup(string column)
+        {
+            return GetLoginName == "" ? null : DBHelper.Instance.ExeScalar("select " + column + " from vote_users where staffcode=@staffcode",
+                new SqlParameter("@staffcode", GetLoginName));
+        }
+
         public static int GetUserId
         {
-            get
-            {
-                if (GetLoginName == "") return 0;
-                var id = DBHelper.Instance.ExeScalar("select id from vote_users where staffcode=@staffcode",
-                    new SqlParameter("@staffcode", GetLoginName));
-                return id == null ? 0 : (int)id;
-            }
+            get { return (int?)Lookup("id") ?? 0; }
         }
 
         public static string GetUserName
         {
-            get
-            {
-                return DBHelper.Instance.ExeScalar("select username from vote_users where staffcode=@staffcode",
-                    new SqlParameter("@staffcode", GetLoginName))?.ToString() ?? "";
-            }
+            get { return Lookup("username")?.ToString() ?? ""; }
         }
 
         public static bool IsInAnyRoles(params string[] roles)

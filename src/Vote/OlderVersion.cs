@@ -81,14 +81,7 @@ namespace common
 
         static DataTable Query(string sql, params SqlParameter[] parameters)
         {
-            var table = new DataTable();
-            using (var conn = vote.DB.createConnection())
-            {
-                var cmd = Command(sql, parameters);
-                cmd.Connection = conn;
-                new SqlDataAdapter(cmd).Fill(table);
-            }
-            return table;
+            return DBHelper.Instance.ExeDataSet(sql, parameters).Tables[0];
         }
 
         /// <summary>The ids of a title's items, by seq.</summary>

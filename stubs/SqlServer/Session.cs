@@ -99,9 +99,8 @@ class Session
         const string prog = "Microsoft SQL Server";
         w.U8(0xAD); w.U16(1 + 4 + 1 + prog.Length * 2 + 4); w.U8(1);
         w.U8(0x74); w.U8(0); w.U8(0); w.U8(4); w.BVar(prog); w.U8(15); w.U8(0); w.U8(0x07); w.U8(0xD0);
-        if (size >= 512 && size <= 32767) w.Env(4, size.ToString(), "4096");
+        if (size >= 512 && size <= 32767) { w.Env(4, size.ToString(), "4096"); newSize = size; }
         w.Done(0);
-        if (size >= 512 && size <= 32767) newSize = size;
     }
 
     void Rpc(Rd r, Wr w)

@@ -12,14 +12,8 @@ public class PollExampleTests
 
     static int Votes(string vote)
     {
-        using (var conn = new SqlConnection(Stack.ConnectionString.Replace("Catalog=vote", "Catalog=poll")))
-        {
-            conn.Open();
-            var cmd = new SqlCommand("select sum(VoteCount) from Poll where PollName='languages' and Vote like @v", conn);
-            cmd.Parameters.AddWithValue("@v", vote);
-            var n = cmd.ExecuteScalar();
-            return n is DBNull ? 0 : Convert.ToInt32(n);
-        }
+        var n = Stack.Sql("poll", "select sum(VoteCount) from Poll where PollName='languages' and Vote like @v", new SqlParameter("@v", vote));
+        return n is DBNull ? 0 : Convert.ToInt32(n);
     }
 
     /// <summary>The name of the first input of that type.</summary>

@@ -51,9 +51,12 @@ public class Stack : IDisposable
         using (var p = Process.Start(start)) p.WaitForExit();
     }
 
-    public static object Sql(string sql, params SqlParameter[] parameters)
+    public static object Sql(string sql, params SqlParameter[] parameters) => Sql("vote", sql, parameters);
+
+    /// <summary>The first value of sql, run on that database of the test stand-in.</summary>
+    public static object Sql(string database, string sql, params SqlParameter[] parameters)
     {
-        using (var conn = new SqlConnection(ConnectionString))
+        using (var conn = new SqlConnection(ConnectionString.Replace("Catalog=vote", "Catalog=" + database)))
         {
             conn.Open();
             var cmd = new SqlCommand(sql, conn);
