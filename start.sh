@@ -13,10 +13,14 @@ DB_PREFIX="${DB_PREFIX:-}"
 RUN_DIR="${RUN_DIR:-$ROOT/.run}"
 export MONO_IOMAP=all
 
-stop() {
+stop() { # kills each process of a pid file and waits until it has ended, so its port is free again
+  local pids=""
   for f in "$RUN_DIR"/*.pid; do
-    [ -f "$f" ] && kill "$(cat "$f")" 2>/dev/null || true
+    [ -f "$f" ] && pids="$pids $(cat "$f")" && kill "$(cat "$f")" 2>/dev/null || true
     rm -f "$f"
+  done
+  for p in $pids; do
+    for i in $(seq 100); do kill -0 "$p" 2>/dev/null || break; sleep 0.1; done
   done
 }
 if [ "$1" = "stop" ]; then stop; exit 0; fi
@@ -52,6 +56,7 @@ http {
   server {
     listen 127.0.0.1:$3;
     charset utf-8;
+    location ~* ^/(bin|app_data)(/|\$) { return 404; }   # never served, as under IIS
     location / {
       include /etc/nginx/fastcgi_params;
       fastcgi_param PATH_INFO "";

@@ -92,9 +92,9 @@ partial class Engine : IDisposable
                     pr.Parameters.Select(a => (a.Variable?.Name, Eval(a.ParameterValue, null))).ToList());
                 break;
             case SelectStatement sel when sel.QueryExpression is QuerySpecification q && q.SelectElements.Any(e => e is SelectSetVariable):
-                var skip = new HashSet<int>();
+                var skip = new Dictionary<int, string>();
                 foreach (SelectSetVariable e in q.SelectElements)
-                    for (int k = e.FirstTokenIndex; k < e.Expression.FirstTokenIndex; k++) skip.Add(k);
+                    for (int k = e.FirstTokenIndex; k < e.Expression.FirstTokenIndex; k++) skip[k] = "";
                 object[] last = null;
                 using (var rd = Cmd(Tr(s, out var sp, skip), sp).ExecuteReader())
                     while (rd.Read()) { last = new object[rd.FieldCount]; for (int k = 0; k < last.Length; k++) last[k] = Val(rd, k); }
@@ -102,7 +102,7 @@ partial class Engine : IDisposable
                 break;
             case TruncateTableStatement: Query(Tr(s, out var tp) + " restart identity", tp); break;
             default:
-                var sql = Tr(s, out var qp);
+                var sql = Tr(s, out var qp, EmptyToZero(s));
                 if (fmtOnly && s is SelectStatement) sql += " limit 0";
                 Query(sql, qp);
                 break;

@@ -22,13 +22,13 @@ partial class Engine
     const string SysObjects = "(select table_name::text as name, 'U'::text as type from information_schema.tables where table_schema='public' and table_type='BASE TABLE' and table_name<>'__procs') sysobjects";
 
     /// <summary>PostgreSQL text of a fragment; its variables become $n with their values in ps.</summary>
-    string Tr(TSqlFragment f, out List<object> ps, HashSet<int> skip = null, int from = -1, int to = -1)
+    string Tr(TSqlFragment f, out List<object> ps, Dictionary<int, string> swap = null, int from = -1, int to = -1)
     {
         ps = new();
-        return Tr(f.ScriptTokenStream, from < 0 ? f.FirstTokenIndex : from, to < 0 ? f.LastTokenIndex + 1 : to, ps, new List<string>(), skip);
+        return Tr(f.ScriptTokenStream, from < 0 ? f.FirstTokenIndex : from, to < 0 ? f.LastTokenIndex + 1 : to, ps, new List<string>(), swap);
     }
 
-    string Tr(IList<TSqlParserToken> t, int from, int to, List<object> ps, List<string> names, HashSet<int> skip = null)
+    string Tr(IList<TSqlParserToken> t, int from, int to, List<object> ps, List<string> names, Dictionary<int, string> swap = null)
     {
         var sb = new StringBuilder(); string limit = null;
         bool Is(int i, T k) => i < to && t[i].TokenType == k;
@@ -39,7 +39,7 @@ partial class Engine
         string Sub(int a, int b) => Tr(t, a, b, ps, names);
         for (int i = from; i < to; i++)
         {
-            if (skip != null && skip.Contains(i)) continue;
+            if (swap != null && swap.TryGetValue(i, out var sw)) { sb.Append(sw); continue; }
             var x = t[i].Text; var lx = x.ToLowerInvariant(); int n = Next(i);
             if (x.StartsWith('@'))
             {
@@ -101,5 +101,24 @@ partial class Engine
         }
         if (limit != null) sb.Append(" limit ").Append(limit);
         return sb.ToString();
+    }
+
+    /// <summary>'' going into an int column (insert values, update set) becomes 0, as SQL Server converts it; token index → "0".</summary>
+    Dictionary<int, string> EmptyToZero(TSqlStatement s)
+    {
+        var (target, pairs) = s switch
+        {
+            InsertStatement { InsertSpecification: { InsertSource: ValuesInsertSource v } i } => (i.Target, v.RowValues.SelectMany(r => i.Columns.Zip(r.ColumnValues))),
+            UpdateStatement { UpdateSpecification: var u } => (u.Target, u.SetClauses.OfType<AssignmentSetClause>().Where(a => a.Column != null).Select(a => (a.Column, a.NewValue))),
+            _ => (null, null)
+        };
+        if (target is not NamedTableReference table) return null;
+        var swap = new Dictionary<int, string>();
+        foreach (var (c, e) in pairs)
+            if ((e is VariableReference r && V.GetValueOrDefault(r.Name) is "" || e is StringLiteral { Value: "" }) &&
+                Scalar("select 1 from information_schema.columns where table_schema='public' and table_name=$1 and column_name=$2 and data_type in ('smallint','integer','bigint')",
+                    new() { Plain(table.SchemaObject.BaseIdentifier.Value), Plain(c.MultiPartIdentifier.Identifiers[^1].Value) }) != null)
+                swap[e.FirstTokenIndex] = "0";
+        return swap;
     }
 }

@@ -20,9 +20,9 @@ public class AdminSubjectTests
         new HttpClient().PostAsync(Stack.Url + url, form).Result.Content.ReadAsStringAsync().Result;
     static string[] Boxes(string page) => Regex.Matches(page, "name=\"(\\w+)\" class=\"txt\\d\"").Cast<Match>().Select(m => m.Groups[1].Value).ToArray();
 
-    static void Ajax(string t, string id, string name, string theme) => Send("Admin/ajax/vote_new.aspx", new FormUrlEncodedContent(new[] {
-        ("t", t), ("id", id), ("votename", name), ("starttime", "2024-01-01"), ("endtime", "2030-01-01"), ("voteby", "cookie"), ("counts", "2"),
-        ("law", "rules"), ("maxperperson", "1"), ("theme", theme), ("banner", ""), ("banner2", ""), ("isshowtitle", "1")
+    static void Ajax(string t, string id, string name, string theme, string counts = "2", string maxperperson = "1") => Send("Admin/ajax/vote_new.aspx", new FormUrlEncodedContent(new[] {
+        ("t", t), ("id", id), ("votename", name), ("starttime", "2024-01-01"), ("endtime", "2030-01-01"), ("voteby", "cookie"), ("counts", counts),
+        ("law", "rules"), ("maxperperson", maxperperson), ("theme", theme), ("banner", ""), ("banner2", ""), ("isshowtitle", "1")
     }.ToDictionary(f => f.Item1, f => f.Item2)));
 
     [Fact]
@@ -36,6 +36,14 @@ public class AdminSubjectTests
         Assert.Contains("save('update')", b.Get("Admin/Vote_New.aspx?id=" + id));
         Ajax("update", id, name, "blue");
         Assert.Contains("\"theme\":\"blue\"", b.Get("Admin/ajax/vote_new.aspx?t=get&id=" + id));
+    }
+
+    [Fact]
+    public void A1_EmptyNumbersAreAddedAsZero()
+    {
+        var name = "A1 empty " + Key;
+        Ajax("add", "0", name, "red", "", "");
+        Assert.Equal(1, Stack.Sql("select count(*) from vote_subject where counts=0 and maxperperson=0 and votename=@p", P(name)));
     }
 
     [Fact]
