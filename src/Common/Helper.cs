@@ -37,6 +37,15 @@ namespace Common
                 "<script>alert('" + HttpUtility.JavaScriptStringEncode(msg) + "');</script>");
         }
 
+        /// <summary>True, after telling the user, when a text that is not empty is not a date.</summary>
+        public static bool BadDates(Page page, params string[] texts)
+        {
+            DateTime d;
+            if (Array.TrueForAll(texts, t => t == "" || DateTime.TryParse(t, out d))) return false;
+            Result(page, "日期格式错误");
+            return true;
+        }
+
         public static void Refresh()
         {
             var context = HttpContext.Current;

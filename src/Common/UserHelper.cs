@@ -1,5 +1,8 @@
+using System;
 using System.Data.SqlClient;
 using System.Linq;
+using System.Security.Cryptography;
+using System.Text;
 using System.Web;
 
 namespace Common
@@ -31,6 +34,13 @@ namespace Common
         public static string GetUserName
         {
             get { return Lookup("username")?.ToString() ?? ""; }
+        }
+
+        /// <summary>What vote_users.pwd keeps for a password: PBKDF2 of it, salted with the staff code.</summary>
+        public static string HashPwd(string staffcode, string pwd)
+        {
+            using (var kdf = new Rfc2898DeriveBytes(pwd ?? "", Encoding.UTF8.GetBytes("vote_users:" + staffcode), 10000))
+                return Convert.ToBase64String(kdf.GetBytes(32));
         }
 
         public static bool IsInAnyRoles(params string[] roles)

@@ -29,6 +29,7 @@ namespace vote
 				if(id==null)
 				{
 					Response.Write("参数错误！");
+					Response.End();
 					return;
 				}
 
@@ -175,17 +176,20 @@ namespace vote
 
 		private void setDDLNumber(int count)
 		{
+			string selected = ddlItems.SelectedValue;
 			ddlItems.Items.Clear();
 			for(int i = 1;i <= count;i++)
 			{
 				ddlItems.Items.Add(new ListItem(i.ToString(),i.ToString()));
 			}
+			if(ddlItems.Items.FindByValue(selected) != null)
+				ddlItems.SelectedValue = selected;
 		}
 
 		private string updateVoteTitleSql(string answer)
 		{
 			Votetitle votetitle = new Votetitle();
-			votetitle.VoteItems = Convert.ToInt32(ddlItems.SelectedItem.Value);
+			votetitle.VoteItems = Convert.ToInt32(ddlItems.SelectedItem?.Value);
 			votetitle.Id = Convert.ToInt32(this.ViewState["titleId"]);
 			votetitle.answer = answer;
 

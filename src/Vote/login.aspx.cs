@@ -14,7 +14,7 @@ namespace Vote
         protected void btn_login_Click(object sender, EventArgs e)
         {
             object id = DBHelper.Instance.ExeScalar("select id from vote_users where staffcode=@staffcode and pwd=@pwd",
-                new SqlParameter("@staffcode", txt_staffcode.Text), new SqlParameter("@pwd", txt_pwd.Text));
+                new SqlParameter("@staffcode", txt_staffcode.Text), new SqlParameter("@pwd", UserHelper.HashPwd(txt_staffcode.Text, txt_pwd.Text)));
             if (id == null)
             {
                 Helper.Result(this, "员工号或密码错误");

@@ -12,6 +12,8 @@ using Xunit;
 [Collection("stack")]
 public class AdminSubjectTests
 {
+    readonly Stack stack;
+    public AdminSubjectTests(Stack stack) { this.stack = stack; }
     static readonly string Key = Guid.NewGuid().ToString("N").Substring(0, 6);
     static SqlParameter P(object v) => new SqlParameter("@p", v);
     static int Subject(string name, int startDays) => Convert.ToInt32(Stack.Sql("insert into vote_subject(votename, starttime, endtime) values(@p, @s, @e) select SCOPE_IDENTITY()",
@@ -78,6 +80,29 @@ public class AdminSubjectTests
     }
 
     [Fact]
+    public void A3_EditKeepsASubjectOlderThanTheTenNewest()
+    {
+        var sid = Subject("A3 old " + Key, -1);
+        for (int i = 0; i < 10; i++) Subject("A3 newer " + Key, -1);
+        var id = Stack.Sql($"insert into vote_candidate(sid, username) values({sid}, 'A3 old') select SCOPE_IDENTITY()");
+        var b = new Browser();
+        b.Post(b.Get("Admin/Vote_Candidate_New.aspx?id=" + id), "btn_update");
+        Assert.Equal(sid, Stack.Sql("select sid from vote_candidate where id=" + id));
+    }
+
+    [Fact]
+    public void A3_DeletedCandidateLeavesThePollList()
+    {
+        var sid = Subject("A3 cache " + Key, -1);
+        var keep = Stack.Sql($"insert into vote_candidate(sid, username) values({sid}, 'A3 keep') select SCOPE_IDENTITY()");
+        var gone = Stack.Sql($"insert into vote_candidate(sid, username) values({sid}, 'A3 gone') select SCOPE_IDENTITY()");
+        var b = new Browser();
+        Assert.Contains("A3 gone", b.Get($"Vote/poll_red.aspx?sid={sid}&id={keep}"));
+        b.Post(b.Get("Admin/Vote_Candidate_New.aspx?id=" + gone), "deleteButton");
+        Assert.DoesNotContain("A3 gone", b.Get($"Vote/poll_red.aspx?sid={sid}&id={keep}"));
+    }
+
+    [Fact]
     public void A4_CandidatesMoveUpAndDown()
     {
         var sid = Subject("A4 " + Key, -1);
@@ -102,6 +127,7 @@ public class AdminSubjectTests
         page = b.Post(page, "btn_add", (box[0], "A5 " + Key), (box[1], "s5" + Key), (box[2], "dept5"), (box[3], "pw"));
         page = b.Post(page, "btn_search", ("txt_key", "s5" + Key));
         Assert.Contains("A5 " + Key, page);
+        Assert.NotEqual("pw", Stack.Sql("select pwd from vote_users where staffcode=@p", P("s5" + Key)));
         var id = Stack.Sql("select id from vote_users where staffcode=@p", P("s5" + Key));
         Assert.DoesNotContain("A5 " + Key, b.Post(page, "$lb_delete", ("hf_ids", id.ToString())));
     }
@@ -117,16 +143,38 @@ public class AdminSubjectTests
         Assert.Equal(1, Stack.Sql("select count(*) from vote_users where staffcode=@p", P("named" + Key)));
     }
 
-    [Fact]
-    public void A6_ExcelUploadAddsUsers()
+    static string Upload(string file, byte[] bytes, bool empty = false)
     {
         var form = new MultipartFormDataContent();
         foreach (Match m in Regex.Matches(new Browser().Get("Admin/Vote_Users_Imports.aspx"), "type=\"hidden\" name=\"(\\w+)\" id=\"\\w+\" value=\"([^\"]*)\""))
             form.Add(new StringContent(WebUtility.HtmlDecode(m.Groups[2].Value)), m.Groups[1].Value);
         form.Add(new StringContent("x"), "Button1");
-        form.Add(new ByteArrayContent(Xlsx(new[] { "姓名", "员工号", "部门", "密码" }, new[] { "A6 " + Key, "s6" + Key, "dept6", "pw" })), "fudExcel", "users.xlsx");
-        Assert.Contains("alert(", Send("Admin/Vote_Users_Imports.aspx", form));
+        if (empty) form.Add(new StringContent("on"), "cb_del");
+        form.Add(new ByteArrayContent(bytes), "fudExcel", file);
+        return Send("Admin/Vote_Users_Imports.aspx", form);
+    }
+
+    [Fact]
+    public void A6_ExcelUploadAddsUsers()
+    {
+        Assert.Contains("alert(", Upload("users.xlsx", Xlsx(new[] { "姓名", "员工号", "部门", "密码" }, new[] { "A6 " + Key, "s6" + Key, "dept6", "pw" })));
         Assert.Equal("A6 " + Key, Stack.Sql("select username from vote_users where staffcode=@p", P("s6" + Key)));
+        Assert.NotEqual("pw", Stack.Sql("select pwd from vote_users where staffcode=@p", P("s6" + Key)));
+    }
+
+    [Fact]
+    public void A6_OnlySpreadsheetsAreSaved()
+    {
+        Assert.Contains("alert(", Upload("users.csv", new byte[] { 65, 10 }));
+        Assert.Empty(Directory.GetFiles(Path.Combine(stack.Site, "temp"), "*.csv"));
+    }
+
+    [Fact]
+    public void A6_FailedImportKeepsTheVoters()
+    {
+        Stack.Sql("insert into vote_users(username, staffcode) values('A6 kept', @p)", P("k6" + Key));
+        Upload("nodept.xlsx", Xlsx(new[] { "姓名", "员工号", "密码" }, new[] { "A6 bad", "b6" + Key, "pw" }), true);
+        Assert.Equal(1, Stack.Sql("select count(*) from vote_users where staffcode=@p", P("k6" + Key)));
     }
 
     /// <summary>The smallest .xlsx that ExcelDataReader reads: workbook, its relations, one sheet of inline strings.</summary>

@@ -29,7 +29,7 @@ public class FrontTests
     static string User(string pwd)
     {
         var code = "s" + N();
-        Stack.Sql("insert into vote_users(username,staffcode,pwd) values(@n,@c,@p)", P("@n", "name " + code), P("@c", code), P("@p", pwd));
+        Stack.Sql("insert into vote_users(username,staffcode,pwd) values(@n,@c,@p)", P("@n", "name " + code), P("@c", code), P("@p", Common.UserHelper.HashPwd(code, pwd)));
         return code;
     }
 

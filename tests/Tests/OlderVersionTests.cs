@@ -50,6 +50,15 @@ public class OlderVersionTests
     }
 
     [Fact]
+    public void ChosenCountOutlivesAddingAnItem()
+    {
+        int id = Title("old-count", "a", "b", "c");
+        var admin = new Browser();
+        admin.Post(admin.Post(admin.Get("AdmEditItems.aspx?id=" + id), "btnAdd", ("ddlItems", "2")), "btnOK");
+        Assert.Equal(2, Stack.Sql("select voteitems from votetitle where id=@id", P("@id", id)));
+    }
+
+    [Fact]
     public void DeletingAStoredItemRemovesIt()
     {
         int id = Title("old-del", "one", "two");

@@ -90,7 +90,7 @@ public class Browser
 
     public string Get(string url) => Send(new HttpRequestMessage(HttpMethod.Get, url));
 
-    /// <summary>Posts the form of the last page: its inputs, then fields, then the button (or a __doPostBack target).</summary>
+    /// <summary>Posts the form of the last page: its inputs and the picked option of each list, then fields, then the button (or a __doPostBack target).</summary>
     public string Post(string page, string button, params (string name, string value)[] fields)
     {
         var form = new Dictionary<string, string>();
@@ -100,6 +100,12 @@ public class Browser
             var type = Attr("type");
             if (Attr("name") != "" && type != "submit" && type != "image" && type != "checkbox" && type != "radio")
                 form[Attr("name")] = Attr("value");
+        }
+        foreach (Match s in Regex.Matches(page, "<select[^>]*name=\"([^\"]*)\"[^>]*>(.*?)</select>", RegexOptions.Singleline))
+        {
+            var o = Regex.Match(s.Groups[2].Value, "<option selected=\"selected\" value=\"([^\"]*)\"");
+            if (!o.Success) o = Regex.Match(s.Groups[2].Value, "<option[^>]*value=\"([^\"]*)\"");
+            if (o.Success) form[WebUtility.HtmlDecode(s.Groups[1].Value)] = WebUtility.HtmlDecode(o.Groups[1].Value);
         }
         foreach (var f in fields) form[f.name] = f.value;
         if (button.StartsWith("$")) form["__EVENTTARGET"] = button.Substring(1);

@@ -57,7 +57,7 @@ namespace Helpdesk.Admin
         }
         public string GetTable()
         {
-            string s = File.ReadAllText(Server.MapPath("~/app_data/keep_db.txt"));
+            string[] s = File.ReadAllText(Server.MapPath("~/app_data/keep_db.txt")).ToLower().Split(new[] { '\r', '\n', ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
            
 
             string str2 = "";
@@ -67,12 +67,13 @@ namespace Helpdesk.Admin
             {
                 tbname = reader["name"].ToString().ToLower();
 
-                if (s.Contains(tbname))
+                if (Array.IndexOf(s, tbname) >= 0)
                 {
                     continue ;
                 }
                 str2 = str2 + " truncate table " + tbname + " ; ";
             }
+            reader.Close();
 
             return str2;
         

@@ -50,7 +50,12 @@ namespace Vote.Admin
 
                     try
                     {
-                        ddl_subject.Items.FindByValue(v.Tables[0].Rows[0]["sid"].ToString()).Selected = true;
+                        string sid = v.Tables[0].Rows[0]["sid"].ToString();
+                        if (ddl_subject.Items.FindByValue(sid) == null) //不在最近10个投票中
+                        {
+                            ddl_subject.Items.Add(new ListItem(DBHelper.Instance.ExeScalar("select votename from vote_subject where id=@id", new SqlParameter("@id", int.Parse(sid)))?.ToString() ?? sid, sid));
+                        }
+                        ddl_subject.Items.FindByValue(sid).Selected = true;
                     }
                     catch
                     {
@@ -135,6 +140,9 @@ namespace Vote.Admin
         {
 
             DBHelper.Instance.ExeNonquery(" delete from vote_candidate where id=" + id);
+            Cache.Remove("candidate");
+            Cache.Remove("candi_" + ddl_subject.SelectedValue);
+            Cache.Remove("candidate_id_" + id);
             Response.Redirect("Vote_Candidate_Lists.aspx");
         }
     }

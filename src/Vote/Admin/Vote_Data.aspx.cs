@@ -30,6 +30,7 @@ namespace Vote.Admin
 
         public void Bind()
         {
+            if (Helper.BadDates(this, txt_dt1.Text, txt_dt2.Text)) return;
             if (ddl_votesubject.SelectedIndex != -1)
             {
                 string sid = ddl_votesubject.SelectedItem.Value;
@@ -40,7 +41,7 @@ namespace Vote.Admin
                 }
                 if (txt_dt2.Text != "")
                 {
-                    sql += " and votedate<'" + DateTime.Parse(txt_dt2.Text).AddDays(1) + "' ; ";
+                    sql += " and votedate<'" + DateTime.Parse(txt_dt2.Text).AddDays(1).ToString("yyyy-MM-dd HH:mm:ss") + "' ; ";
                 }
 
                 sql += " select COUNT(*) as people from (select count(*) c from vote_votingdetail  where sid=" + sid;
@@ -50,7 +51,7 @@ namespace Vote.Admin
                 }
                 if (txt_dt2.Text != "")
                 {
-                    sql += " and votedate<'" + DateTime.Parse(txt_dt2.Text).AddDays(1) + "'  ";
+                    sql += " and votedate<'" + DateTime.Parse(txt_dt2.Text).AddDays(1).ToString("yyyy-MM-dd HH:mm:ss") + "'  ";
                 }
                 sql += " group by votekey ) T ";
 
@@ -61,7 +62,7 @@ namespace Vote.Admin
                 }
                 if (txt_dt2.Text != "")
                 {
-                    sql += " and votedate<'" + DateTime.Parse(txt_dt2.Text).AddDays(1)  + "'  ";
+                    sql += " and votedate<'" + DateTime.Parse(txt_dt2.Text).AddDays(1).ToString("yyyy-MM-dd HH:mm:ss") + "'  ";
                 }
                 sql += " group by voteip, province order by count(*)  desc  ";
                 var ds = DBHelper.Instance.ExeDataSet(sql);

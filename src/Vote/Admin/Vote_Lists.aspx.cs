@@ -24,7 +24,8 @@ namespace Vote.Admin
                 .Select(s => s.Trim())
                 .Where(s => { int n; return int.TryParse(s, out n); }));
             sql = " delete from vote_subject where id in (" + ids + ")";
-            DBHelper.Instance.ExeNonquery(sql);
+            if (ids != "")
+                DBHelper.Instance.ExeNonquery(sql);
             Response.Redirect(Request.Url.PathAndQuery);
 
         }

@@ -27,30 +27,45 @@ namespace Vote.Admin
             list.Add(new[] { "dept", "部门" });
             list.Add(new[] { "pwd", "密码" });
 
-            string path = "../temp/" + DateTime.Now.ToString("yyyyMMddHHmmss") + Path.GetExtension(fudExcel.PostedFile.FileName);
+            string ext = Path.GetExtension(fudExcel.PostedFile.FileName).ToLower();
+            if (ext != ".xls" && ext != ".xlsx")
+            {
+                Helper.Result(this, "请上传Excel文件(.xls或.xlsx)");
+                return;
+            }
+            string path = "../temp/" + DateTime.Now.ToString("yyyyMMddHHmmss") + ext;
 
             //保存文件到服务器
             fudExcel.SaveAs(Server.MapPath(path));
 
-            if (cb_del.Checked)
-            {
-                DBHelper.Instance.ExeNonquery(" truncate table vote_users ");
-            }
-
             //读取execl数据
             DataTable dt = ExcelHelper.ExcelToTable(path);
-                  BuckCopy("vote_users", dt);
-         
-           
+            foreach (DataRow row in dt.Rows)
+            {
+                row["密码"] = UserHelper.HashPwd(row["员工号"].ToString(), row["密码"].ToString());
+            }
+
+            //清空与导入在同一事务中：导入失败时原有用户不丢失
+            using (var conn = new SqlConnection(Helper.GetCon("connectionString")))
+            {
+                conn.Open();
+                SqlTransaction tran = conn.BeginTransaction();
+                if (cb_del.Checked)
+                {
+                    new SqlCommand(" truncate table vote_users ", conn, tran).ExecuteNonQuery();
+                }
+                BuckCopy("vote_users", dt, tran);
+                tran.Commit();
+            }
+
             Helper.Result(this, "导入成功");
         }
 
         
-        public void BuckCopy(string strTableName, DataTable dtData)
+        public void BuckCopy(string strTableName, DataTable dtData, SqlTransaction tran)
         {
-            var connectionString = Helper.GetCon("connectionString");
             DataTable dt = new DataTable();
-            using (SqlBulkCopy copy = new SqlBulkCopy(connectionString, SqlBulkCopyOptions.KeepIdentity))
+            using (SqlBulkCopy copy = new SqlBulkCopy(tran.Connection, SqlBulkCopyOptions.KeepIdentity, tran))
             {
                 copy.DestinationTableName = strTableName;
                 for (int i = 0; i < list.Count; i++)

@@ -25,7 +25,8 @@ namespace Vote.Admin
                 .Select(s => s.Trim())
                 .Where(s => { int n; return int.TryParse(s, out n); }));
             sql = " delete from vote_users where id in (" + ids + ")";
-            DBHelper.Instance.ExeNonquery(sql);
+            if (ids != "")
+                DBHelper.Instance.ExeNonquery(sql);
             GridView1.DataBind();
 
         }
@@ -75,7 +76,7 @@ namespace Vote.Admin
                 {
                     sql1 = sql1 + "  insert into vote_users(username,pwd,dept,staffcode)values(@name" + i + ",@pwd" + i + ", @dept" + i + ", @staffcode" + i + ") ;  ";
                     ppp.Add(new SqlParameter("@name" + i, name));
-                    ppp.Add(new SqlParameter("@pwd" + i, pwd));
+                    ppp.Add(new SqlParameter("@pwd" + i, UserHelper.HashPwd(staffcode, pwd)));
                     ppp.Add(new SqlParameter("@dept" + i, dept));
                     ppp.Add(new SqlParameter("@staffcode" + i, staffcode));
                 }

@@ -72,7 +72,7 @@ namespace Vote.Admin
                         {
                             area = IPLocation.IPLocation.IPLocate(path, ip);
                         }
-                        catch { }
+                        catch { area = ""; }
                         sql += " update vote_votingdetail set province='" + (area ?? "").Replace("'", "''") + "' where id=" + id + "; ";
 
                     }
@@ -90,6 +90,7 @@ namespace Vote.Admin
 
         public void Bind()
         {
+            if (Helper.BadDates(this, txt_dt1.Text, txt_dt2.Text) || ddl_votesubject.SelectedIndex == -1) return;
             string sql = "";
 
             sql = @" select ID, candidatename as 候选人, votekey as 投票规则, Username as  投票人, staffcode as 员工号, dept as 部门, votedate as 投票日期, voteip as IP, province as 地区 from vote_votingdetail where sid=" + int.Parse(ddl_votesubject.SelectedItem.Value).ToString();
@@ -106,7 +107,7 @@ namespace Vote.Admin
 
             if (txt_dt2.Text != "")
             {
-                sql += " and votedate<'" + DateTime.Parse(txt_dt2.Text).AddDays(1) + "' ";
+                sql += " and votedate<'" + DateTime.Parse(txt_dt2.Text).AddDays(1).ToString("yyyy-MM-dd HH:mm:ss") + "' ";
             }
 
             sql += " order by id desc  ";

@@ -266,8 +266,9 @@ namespace Vote.Vote
                     if (voteby == "votebyusername")
                     {
 
-                        string sql = @" select count(*) from vote_users  with(nolock) inner join vote_subjects_users  with(nolock) on vote_users.id=vote_subjects_users.uid where sid=" + sid.ToString() + " and  staffcode='" + txt_label1value.Text.Replace("'", "''") + "' and pwd='" + txt_label2value.Text.Replace("'", "''") + "'";
-                        object o = Common.DBHelper.Instance.ExeScalar(sql);
+                        string sql = @" select count(*) from vote_users  with(nolock) inner join vote_subjects_users  with(nolock) on vote_users.id=vote_subjects_users.uid where sid=" + sid.ToString() + " and  staffcode=@staffcode and pwd=@pwd";
+                        object o = Common.DBHelper.Instance.ExeScalar(sql, new SqlParameter("@staffcode", txt_label1value.Text),
+                            new SqlParameter("@pwd", UserHelper.HashPwd(txt_label1value.Text, txt_label2value.Text)));
                         if (int.Parse(o.ToString()) <= 0)
                         {
                             Helper.Result(this, "密码错误或者无投票权");
