@@ -1,3 +1,4 @@
+using System;
 using System.Data;
 using System.Text;
 using System.Web;
@@ -17,6 +18,21 @@ namespace Common
                 html.Append("<option value=\"" + dept + "\">" + dept + "</option>");
             }
             literal.Text = html.Append("</select>").ToString();
+        }
+
+        /// <summary>The vote_subject row of sid, cached under the key the vote pages use.</summary>
+        public static DataRow Subject(int sid)
+        {
+            return Helper.GetCache("vote_" + sid, " select * from vote_subject   WITH(NOLOCK)  where id=" + sid).Tables[0].Rows[0];
+        }
+
+        /// <summary>Whether now lies in the subject's vote period, its end day included; a year of 1900 or no date sets no limit.</summary>
+        public static bool IsOpen(DataRow subject)
+        {
+            DateTime st, et;
+            bool started = !DateTime.TryParse(subject["starttime"].ToString(), out st) || st.Year == 1900 || st <= DateTime.Now;
+            bool ended = DateTime.TryParse(subject["endtime"].ToString(), out et) && et.Year != 1900 && et.AddDays(1) < DateTime.Now;
+            return started && !ended;
         }
     }
 }

@@ -92,6 +92,18 @@ public class FrontTests
     }
 
     [Fact]
+    public void CookieVoteCountsTheVotesOfAPageLeftOpen()
+    {
+        var sid = Subject("cookie", counts: 1);
+        var a = Candidate(sid, "a" + N());
+        var b = new Browser();
+        var page = b.Get($"Vote/poll_red.aspx?sid={sid}&id={a}");
+        Assert.Contains("投票成功", b.Post(page, "$pollBtn"));
+        Assert.Contains("已经达到投票的限制", b.Post(page, "$pollBtn"));
+        Assert.Equal(1, Votes(sid));
+    }
+
+    [Fact]
     public void IpVoteKeepsThePerCandidateLimit()
     {
         var sid = Subject("votebyip", max: 1);
@@ -159,6 +171,41 @@ public class FrontTests
         Assert.Contains("投票成功", b.Post(page, "$pollBtn", ("VerifyCode", code)));
         Assert.Equal(2, Votes(sid));
         Assert.NotNull(b.Cookies.GetCookies(new Uri(Stack.Url))["hasvote_" + sid]);
+        var sameSession = new Browser();
+        sameSession.Cookies.Add(b.Cookies.GetCookies(new Uri(Stack.Url))["ASP.NET_SessionId"]);
+        Assert.Contains("验证码过期", sameSession.Post(sameSession.Get($"Vote/Poll_M.aspx?sid={sid}&ids={a};{c};"), "$pollBtn", ("VerifyCode", code)));
+        Assert.Equal(2, Votes(sid));
+    }
+
+    /// <summary>Opens Poll_M for ids and posts it with the picture code that it asked for.</summary>
+    string MultiVote(int sid, string ids, Action beforePost = null)
+    {
+        File.WriteAllText(Path.Combine(stack.Site, "Vote", "code_for_test.aspx"), "<%@ Page Language=\"C#\" %><%= Session[\"GetCode\"] %>");
+        var b = new Browser();
+        var page = b.Get($"Vote/Poll_M.aspx?sid={sid}&ids={ids}");
+        b.Get("Vote/GetCode.aspx");
+        var code = b.Get("Vote/code_for_test.aspx").Trim();
+        beforePost?.Invoke();
+        return b.Post(page, "$pollBtn", ("VerifyCode", code));
+    }
+
+    [Fact]
+    public void MultiVoteTakesEachCandidateOnceUpToTheSubjectsCount()
+    {
+        var sid = Subject("cookie", counts: 2, max: 24);
+        int a = Candidate(sid, "a" + N()), c = Candidate(sid, "c" + N()), d = Candidate(sid, "d" + N());
+        Assert.Contains("最多只能选择2个候选人", MultiVote(sid, $"{a};{c};{d};"));
+        Assert.Contains("投票成功", MultiVote(sid, $"{a};{a};{a};"));
+        Assert.Equal(1, Votes(sid));
+    }
+
+    [Fact]
+    public void MultiVoteAfterTheEndIsRefused()
+    {
+        var sid = Convert.ToInt32(Stack.Sql("insert into vote_subject(votename,starttime,endtime,voteby,counts,maxperperson) values('ending',@s,@e,'cookie',0,24); select SCOPE_IDENTITY()",
+            P("@s", DateTime.Now.AddDays(-2)), P("@e", DateTime.Now.AddDays(-1).AddSeconds(2))));
+        Assert.Contains("不在投票时间内", MultiVote(sid, Candidate(sid, "a" + N()) + ";", () => System.Threading.Thread.Sleep(3000)));
+        Assert.Equal(0, Votes(sid));
     }
 
     [Fact]
@@ -182,6 +229,9 @@ public class FrontTests
         Assert.Contains("员工号或密码错误", Login(b, code, "bad"));
         Login(b, code, "pw");
         Assert.Contains("name " + code, b.Get($"Vote/votes_red.aspx?sid={sid}"));
+        Stack.Sql("update vote_users set username=@n where staffcode=@c", P("@n", "Lee <IT> " + code), P("@c", code));
+        Assert.Contains("Lee &lt;IT&gt; " + code, b.Get($"Vote/votes_red.aspx?sid={sid}"));
+        Assert.Contains("Lee &lt;IT&gt; " + code, b.Get($"Vote/votes_multi_red.aspx?sid={sid}"));
         b.Get("Logout.aspx");
         Assert.Contains("请登录", b.Get($"Vote/votes_red.aspx?sid={sid}"));
     }

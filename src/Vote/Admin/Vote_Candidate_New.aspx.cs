@@ -142,7 +142,7 @@ namespace Vote.Admin
             DBHelper.Instance.ExeNonquery(" delete from vote_candidate where id=" + id);
             Cache.Remove("candidate");
             Cache.Remove("candi_" + ddl_subject.SelectedValue);
-            Cache.Remove("candidate_id_" + id);
+            Cache.Remove("candidate_id_" + id + "_" + ddl_subject.SelectedValue);
             Response.Redirect("Vote_Candidate_Lists.aspx");
         }
     }

@@ -76,6 +76,15 @@ namespace Vote.Vote
                 staffs.SelectedValue = id.ToString();
 
             }
+            else
+            {
+                //投票规则取自服务器与cookie，而非页面回传的隐藏字段
+                GetCookie();
+                DataRow dr = VoteHelper.Subject(sid);
+                hf_voteby.Value = dr["voteby"].ToString();
+                hf_counts.Value = dr["counts"].ToString();
+                hf_maxperson.Value = dr["maxperperson"].ToString();
+            }
         }
 
         /// <summary>
@@ -226,6 +235,11 @@ namespace Vote.Vote
         #region 投票前验证
         protected void pollBtn_Click(object sender, EventArgs e)
         {
+            if (!VoteHelper.IsOpen(VoteHelper.Subject(sid)))
+            {
+                Helper.Result(this, "不在投票时间内");
+                return;
+            }
             string ip = HttpContext.Current.Request.UserHostAddress;
 
             int counts = int.Parse(hf_counts.Value);
@@ -350,7 +364,7 @@ namespace Vote.Vote
                         string key = txt_label1value.Text;
 
                         Session["staffcode"] = txt_label1value.Text;
-                        Session["pwd"] = txt_label2value.Text;
+                        Session["pwd"] = UserHelper.HashPwd(txt_label1value.Text, txt_label2value.Text);
                         userVoteCounts = int.Parse(DBHelper.Instance.ExeScalar(" select COUNT(*) from  vote_votingdetail with(nolock) where sid=" + sid.ToString() + " and candidateid=" + cnd_id + " and votekey='" + txt_label1value.Text.Replace("'", "''") + "'").ToString());
                         if (maxperperson > 0)
                         {

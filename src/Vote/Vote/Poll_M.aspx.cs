@@ -7,6 +7,7 @@ using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
 using System.Collections.Generic;
+using System.Linq;
 
 using System.Data.SqlClient;
 
@@ -179,6 +180,13 @@ namespace Vote.Vote
                 return;
             }
 
+            DataRow subject = VoteHelper.Subject(sid);
+            if (!VoteHelper.IsOpen(subject))
+            {
+                Helper.Result(this, "不在投票时间内");
+                return;
+            }
+
             if (Session["GetCode"] == null)
             {
                 this.Page.RegisterClientScriptBlock("error", "<script>alert('验证码过期，请单击验证码重新输入');</script>");
@@ -211,8 +219,16 @@ namespace Vote.Vote
             
             }
 
-            string[] ids = Server.UrlDecode(Request.QueryString["ids"]).Split(';');
-            SqlConnection con = new SqlConnection(Helper.GetCon("Connectionstring"));
+            string[] ids = Server.UrlDecode(Request.QueryString["ids"]).Split(';').Distinct().ToArray();
+            int counts;
+            int.TryParse(subject["counts"].ToString(), out counts);
+            if (counts > 0 && ids.Count(s => s != "") > counts)
+            {
+                Helper.Result(this, "最多只能选择" + counts + "个候选人");
+                return;
+            }
+            using (SqlConnection con = new SqlConnection(Helper.GetCon("Connectionstring")))
+            {
             SqlCommand cmd = new SqlCommand();
             cmd.Connection = con;
 
@@ -254,13 +270,15 @@ namespace Vote.Vote
             }
 
             con.Close();
+            }
 
 
 
 
             Response.Cookies["hasvote_" + sid.ToString()].Value = "www_example_org";
-            Response.Cookies["hasvote_" + sid.ToString()].Expires = System.DateTime.Now.AddHours(double.Parse(hf_maxperson.Value));
+            Response.Cookies["hasvote_" + sid.ToString()].Expires = System.DateTime.Now.AddHours(double.Parse(subject["maxperperson"].ToString()));
             Response.Cookies["hasvote_" + sid.ToString()].Path = "/";
+            Session.Remove("GetCode"); //验证码只用一次
 
 
             this.Page.RegisterClientScriptBlock("this", "<script>alert('投票成功'); parent.layer.closeAll();</script>");

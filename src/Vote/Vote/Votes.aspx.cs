@@ -42,6 +42,7 @@ namespace Vote.Vote
 
             }
 
+            if (Request.QueryString["sid"] == null) Response.Redirect("Default.aspx", true);
             sid = int.Parse(Request.QueryString["sid"]);
             string sql = " select * from  vote_subject where id=" + sid.ToString() + " ; select  top 12  sid, id, username, Image_big,Image_small, polling from vote_candidate where sid=" + sid.ToString() + "  order  by orderid  desc ,id desc    ";
 
@@ -79,7 +80,7 @@ namespace Vote.Vote
             if (UserHelper.GetUserId > 0)
             {
 
-                status.Text = "<span>您好,<a href=../myprofile.aspx >" + UserHelper.GetUserName + "</a></span> ";
+                status.Text = "<span>您好,<a href=../myprofile.aspx >" + HttpUtility.HtmlEncode(UserHelper.GetUserName) + "</a></span> ";
                 if (R.IsAdmin)
                 {
                     status.Text += " <a href='../admin/'>管理中心</a>    ";

@@ -27,7 +27,7 @@ namespace Vote.Vote
             {
                 string sid = Request.QueryString["sid"];
                 string id = Request.QueryString["id"];
-                string key = "candidate_id_" + id;
+                string key = "candidate_id_" + id + "_" + sid;
                 string sql = " select * from vote_candidate  WITH(NOLOCK)  where id=" + int.Parse(id) + " and sid=" + int.Parse(sid);
                 DataSet ds = Helper.GetCache(key, sql) as DataSet;
              
