@@ -84,6 +84,10 @@ namespace Microsoft
 				{
 					this.percentOfProgress = this.progress / 5;
 				}
+				else
+				{
+					this.percentOfProgress = 0;
+				}
 			}
 		}
 	

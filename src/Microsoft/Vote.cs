@@ -411,7 +411,11 @@ namespace Microsoft
 				// using the key given in the XML file.
 				connection = new SqlConnection(ConfigurationSettings.AppSettings[this.polldetails.ConnectionAppSettingKey]);
 			}
-			
+			// No connection string at design time: render with no votes.
+			if(connection == null)
+			{
+				return pollResults;
+			}
 
 			// Initialize the command object.
 			SqlCommand command = new SqlCommand("GetVoteCount", connection);
@@ -425,18 +429,25 @@ namespace Microsoft
 
 			// Open the connection.
 			connection.Open();
-
-			// Execute the reader.
-			reader = command.ExecuteReader(CommandBehavior.CloseConnection);
-
-			while (reader.Read())
+			try
 			{
-				// Add the vote count from the SQL table to the SortedList.
-				pollResults.Add((string)reader["Vote"], (int)reader["VoteCount"]);
-			}
+				// Execute the reader.
+				reader = command.ExecuteReader(CommandBehavior.CloseConnection);
 
-			// Close the reader, which also closes the connection.
-			reader.Close();
+				while (reader.Read())
+				{
+					// Add the vote count from the SQL table to the SortedList.
+					pollResults.Add((string)reader["Vote"], (int)reader["VoteCount"]);
+				}
+
+				// Close the reader, which also closes the connection.
+				reader.Close();
+			}
+			finally
+			{
+				// Also closed when reading fails.
+				connection.Close();
+			}
 
 			// Not at design time, so insert the poll results into the Cache 
 			if (!this.isDesignTime)
@@ -572,6 +583,7 @@ namespace Microsoft
 			resultsTable.Rows.Add(questionRow);
 
 			// Generate the total number of votes.
+			lock(this.pollresults.SyncRoot)
 			foreach(string key in this.pollresults.Keys)
 			{
 				totalVotes += (int)this.pollresults[key];
@@ -593,6 +605,7 @@ namespace Microsoft
 				ProgressBar progressBar = new ProgressBar();
 				
 				// get the number of votes
+				lock(this.pollresults.SyncRoot)
 				if(this.pollresults[choice] != null)
 				{
 					numberVotes = (int)this.pollresults[choice];
@@ -611,7 +624,7 @@ namespace Microsoft
 				choiceCell.Wrap = false;
 
 				// Set the progress bar percentage
-				progressBar.PercentageOfProgress = (int)percentage;
+				progressBar.PercentageOfProgress = Double.IsNaN(percentage) ? 0 : (int)percentage;
 				// Set the progress bar color
 				progressBar.BackColor = this.BarBackColor;
 				progressBar.ForeColor = this.BarForeColor;
@@ -712,11 +725,19 @@ namespace Microsoft
 			parameter.Value = this.radioButtonList.SelectedItem.Value;
 			// Open the connection
 			connection.Open();
-			// Execture the command
-			command.ExecuteNonQuery();
-			// Close the connection
-			connection.Close();
+			try
+			{
+				// Execture the command
+				command.ExecuteNonQuery();
+			}
+			finally
+			{
+				// Close the connection
+				connection.Close();
+			}
 			// Change the local copy of the database as well: so that the difference is noticable.
+			// The cached list is shared by all requests, so one vote changes it at a time.
+			lock(this.pollresults.SyncRoot)
 			if(this.pollresults[this.radioButtonList.SelectedItem.Value] == null)
 			{
 				this.pollresults[this.radioButtonList.SelectedItem.Value] = 1;
