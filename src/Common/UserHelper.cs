@@ -39,7 +39,7 @@ namespace Common
         /// <summary>What vote_users.pwd keeps for a password: PBKDF2 of it, salted with the staff code.</summary>
         public static string HashPwd(string staffcode, string pwd)
         {
-            using (var kdf = new Rfc2898DeriveBytes(pwd ?? "", Encoding.UTF8.GetBytes("vote_users:" + staffcode), 10000))
+            using (var kdf = new Rfc2898DeriveBytes(pwd ?? "", Encoding.UTF8.GetBytes("vote_users:" + staffcode), 1000))
                 return Convert.ToBase64String(kdf.GetBytes(32));
         }
 
