@@ -1,6 +1,7 @@
 using System;
 using System.Configuration;
 using System.Data;
+using System.Data.SqlClient;
 using System.Net;
 using System.Net.Mail;
 using System.Web;
@@ -20,12 +21,12 @@ namespace Common
         }
 
         /// <summary>The DataSet of sql, kept in the cache under key for one minute.</summary>
-        public static DataSet GetCache(string key, string sql)
+        public static DataSet GetCache(string key, string sql, params SqlParameter[] parameters)
         {
             var ds = HttpRuntime.Cache[key] as DataSet;
             if (ds == null)
             {
-                ds = DBHelper.Instance.ExeDataSet(sql);
+                ds = DBHelper.Instance.ExeDataSet(sql, parameters);
                 HttpRuntime.Cache.Insert(key, ds, null, DateTime.Now.AddMinutes(1), Cache.NoSlidingExpiration);
             }
             return ds;

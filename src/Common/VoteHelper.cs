@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using System.Data.SqlClient;
 using System.Text;
 using System.Web;
 using System.Web.UI.WebControls;
@@ -23,7 +24,7 @@ namespace Common
         /// <summary>The vote_subject row of sid, cached under the key the vote pages use.</summary>
         public static DataRow Subject(int sid)
         {
-            return Helper.GetCache("vote_" + sid, " select * from vote_subject   WITH(NOLOCK)  where id=" + sid).Tables[0].Rows[0];
+            return Helper.GetCache("vote_" + sid, "select * from vote_subject where id=@id", new SqlParameter("@id", sid)).Tables[0].Rows[0];
         }
 
         /// <summary>Whether now lies in the subject's vote period, its end day included; a year of 1900 or no date sets no limit.</summary>
