@@ -53,7 +53,7 @@ namespace Vote.Admin
                         string sid = v.Tables[0].Rows[0]["sid"].ToString();
                         if (ddl_subject.Items.FindByValue(sid) == null) //不在最近10个投票中
                         {
-                            ddl_subject.Items.Add(new ListItem(DBHelper.Instance.ExeScalar("select votename from vote_subject where id=@id", new SqlParameter("@id", int.Parse(sid)))?.ToString() ?? sid, sid));
+                            ddl_subject.Items.Add(new ListItem(VoteHelper.Subject(int.Parse(sid))["votename"].ToString(), sid));
                         }
                         ddl_subject.Items.FindByValue(sid).Selected = true;
                     }
