@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Linq;
 using Xunit;
@@ -11,11 +12,14 @@ public class DbToolTests
     [Fact]
     public void InstallTwiceMakesTheTables()
     {
+        int used = Convert.ToInt32(Stack.Sql("select coalesce(max(id), 0) from vote_subject")) + Convert.ToInt32(Stack.Sql("select coalesce(max(id), 0) from vote_candidate"));
         var admin = new Browser();
         admin.Post(admin.Get("Admin/DB_Tool.aspx"), "btn_install");
         Assert.Contains("alert(", admin.Html);
         Assert.Equal(0, Stack.Sql("select count(*) from vote_subject"));
         Assert.Equal(9, Stack.Sql("select count(*) from sysobjects where type='U'"));
+        // The site keeps the pages of a sid for a minute: ids restarted at 1 would show later tests what earlier ones left.
+        Stack.Sql(string.Concat(Enumerable.Repeat("insert into vote_subject(votename) values('') insert into vote_candidate(username) values('') ", used)) + "delete from vote_subject delete from vote_candidate");
     }
 
     [Fact]
