@@ -8,7 +8,7 @@ using System.Text;
 using System.Threading.Tasks;
 using Xunit;
 
-/// <summary>A7–A14: voters of a subject, statistics, voting records, IP block list, IP places, mail settings.</summary>
+/// <summary>Voters of a subject, statistics, voting records, IP block list, IP places, mail settings.</summary>
 [Collection("stack")]
 public class AdminDataTests
 {
@@ -40,7 +40,7 @@ public class AdminDataTests
     }
 
     [Fact]
-    public void A7_SubjectVotersSearchByDept()
+    public void SubjectVotersSearchByDept()
     {
         int sid = Subject();
         User(sid, "a7x" + U, "d7x"); User(sid, "a7y" + U, "d7y"); User(0, "a7z" + U, "d7x");
@@ -52,7 +52,7 @@ public class AdminDataTests
     }
 
     [Fact]
-    public void A8_AddLinkPutsUserOnSubject()
+    public void AddLinkPutsUserOnSubject()
     {
         int sid = Subject(), uid = User(0, "a8" + U, "d8");
         var b = new Browser();
@@ -64,7 +64,7 @@ public class AdminDataTests
     }
 
     [Fact]
-    public void A9_DataTotalsVotersAndTopIps()
+    public void DataTotalsVotersAndTopIps()
     {
         int sid = Subject();
         Vote(sid, "k1", "10.9.0.1"); Vote(sid, "k1", "10.9.0.1"); Vote(sid, "k2", "10.9.0.2");
@@ -75,7 +75,7 @@ public class AdminDataTests
     }
 
     [Fact]
-    public void A10_ReportingListsWhoHasNotVoted()
+    public void ReportingListsWhoHasNotVoted()
     {
         int sid = Subject("votebyusername");
         User(sid, "a10x" + U, "d"); User(sid, "a10y" + U, "d");
@@ -88,7 +88,7 @@ public class AdminDataTests
     }
 
     [Fact]
-    public void A11_ViewDetailShowsTheRecords()
+    public void ViewDetailShowsTheRecords()
     {
         int sid = Subject();
         Vote(sid, "a11" + U, "10.11.0.1");
@@ -96,7 +96,7 @@ public class AdminDataTests
     }
 
     [Fact]
-    public void A12_BlockAnIp()
+    public void BlockAnIp()
     {
         var b = new Browser();
         b.Post(b.Get("Admin/IP_Block.aspx"), "Button1", ("txt_ip", "10.12." + U));
@@ -105,7 +105,7 @@ public class AdminDataTests
     }
 
     [Fact]
-    public void A13_IpFxFiltersOnIpAndFillsProvince()
+    public void IpFxFiltersOnIpAndFillsProvince()
     {
         int sid = Subject();
         Vote(sid, "a13", "10.13.0.1"); Vote(sid, "a13", "10.99.0.1");
@@ -122,7 +122,7 @@ public class AdminDataTests
     }
 
     [Fact]
-    public void A14_ConfigEmailSavesSendsAndSwitches()
+    public void ConfigEmailSavesSendsAndSwitches()
     {
         var smtp = new TcpListener(IPAddress.Loopback, 0);
         smtp.Start();

@@ -8,7 +8,7 @@ using System.Net.Http;
 using System.Text.RegularExpressions;
 using Xunit;
 
-/// <summary>A1–A6: subjects, candidates and voters in the admin screens.</summary>
+/// <summary>Subjects, candidates and voters in the admin screens.</summary>
 [Collection("stack")]
 public class AdminSubjectTests
 {
@@ -28,11 +28,11 @@ public class AdminSubjectTests
     }.ToDictionary(f => f.Item1, f => f.Item2)));
 
     [Fact]
-    public void A1_SubjectIsAddedAndEditedThroughAjax()
+    public void SubjectIsAddedAndEditedThroughAjax()
     {
         var b = new Browser();
         Assert.Contains("save('add')", b.Get("Admin/Vote_New.aspx"));
-        var name = "A1 " + Key;
+        var name = "Subject " + Key;
         Ajax("add", "0", name, "red");
         var id = Stack.Sql("select id from vote_subject where votename=@p", P(name)).ToString();
         Assert.Contains("save('update')", b.Get("Admin/Vote_New.aspx?id=" + id));
@@ -41,19 +41,19 @@ public class AdminSubjectTests
     }
 
     [Fact]
-    public void A1_EmptyNumbersAreAddedAsZero()
+    public void EmptyNumbersAreAddedAsZero()
     {
-        var name = "A1 empty " + Key;
+        var name = "Subject empty " + Key;
         Ajax("add", "0", name, "red", "", "");
         Assert.Equal(1, Stack.Sql("select count(*) from vote_subject where counts=0 and maxperperson=0 and votename=@p", P(name)));
     }
 
     [Fact]
-    public void A2_SubjectsAreSearchedSetCurrentAndDeleted()
+    public void SubjectsAreSearchedSetCurrentAndDeleted()
     {
-        int running = Subject("A2 " + Key + " now", -1), later = Subject("A2 " + Key + " later", 1);
+        int running = Subject("Listed " + Key + " now", -1), later = Subject("Listed " + Key + " later", 1);
         var b = new Browser();
-        var page = b.Post(b.Get("Admin/Vote_Lists.aspx"), "btn_search", ("txt_key", "A2 " + Key));
+        var page = b.Post(b.Get("Admin/Vote_Lists.aspx"), "btn_search", ("txt_key", "Listed " + Key));
         Assert.Contains("投票进行中", page);
         Assert.Contains("投票未开始", page);
         var image = Regex.Match(page, "name=\"(gv1\\$ctl02\\$ImageButton1)\"").Groups[1].Value; // newest first: later
@@ -65,10 +65,10 @@ public class AdminSubjectTests
     }
 
     [Fact]
-    public void A3_CandidateIsAddedEditedAndDeleted()
+    public void CandidateIsAddedEditedAndDeleted()
     {
-        var sid = Subject("A3 " + Key, -1).ToString();
-        var name = "A3 " + Key;
+        var sid = Subject("Candidate " + Key, -1).ToString();
+        var name = "Candidate " + Key;
         var b = new Browser();
         b.Post(b.Get("Admin/Vote_Candidate_New.aspx"), "btn_add", ("ddl_subject", sid), ("username", name), ("dept", "IT"), ("fm", "s.png"), ("intro", "hi"));
         Assert.EndsWith("Vote_Candidate_Lists.aspx", b.Location.AbsolutePath);
@@ -80,37 +80,37 @@ public class AdminSubjectTests
     }
 
     [Fact]
-    public void A3_EditKeepsASubjectOlderThanTheTenNewest()
+    public void EditKeepsASubjectOlderThanTheTenNewest()
     {
-        var sid = Subject("A3 old " + Key, -1);
-        for (int i = 0; i < 10; i++) Subject("A3 newer " + Key, -1);
-        var id = Stack.Sql($"insert into vote_candidate(sid, username) values({sid}, 'A3 old') select SCOPE_IDENTITY()");
+        var sid = Subject("Candidate old " + Key, -1);
+        for (int i = 0; i < 10; i++) Subject("Candidate newer " + Key, -1);
+        var id = Stack.Sql($"insert into vote_candidate(sid, username) values({sid}, 'Candidate old') select SCOPE_IDENTITY()");
         var b = new Browser();
         b.Post(b.Get("Admin/Vote_Candidate_New.aspx?id=" + id), "btn_update");
         Assert.Equal(sid, Stack.Sql("select sid from vote_candidate where id=" + id));
     }
 
     [Fact]
-    public void A3_DeletedCandidateLeavesThePollList()
+    public void DeletedCandidateLeavesThePollList()
     {
-        var sid = Subject("A3 cache " + Key, -1);
-        var keep = Stack.Sql($"insert into vote_candidate(sid, username) values({sid}, 'A3 keep') select SCOPE_IDENTITY()");
-        var gone = Stack.Sql($"insert into vote_candidate(sid, username) values({sid}, 'A3 gone') select SCOPE_IDENTITY()");
+        var sid = Subject("Candidate cache " + Key, -1);
+        var keep = Stack.Sql($"insert into vote_candidate(sid, username) values({sid}, 'Candidate keep') select SCOPE_IDENTITY()");
+        var gone = Stack.Sql($"insert into vote_candidate(sid, username) values({sid}, 'Candidate gone') select SCOPE_IDENTITY()");
         var b = new Browser();
-        Assert.Contains("A3 gone", b.Get($"Vote/poll_red.aspx?sid={sid}&id={keep}"));
+        Assert.Contains("Candidate gone", b.Get($"Vote/poll_red.aspx?sid={sid}&id={keep}"));
         b.Post(b.Get("Admin/Vote_Candidate_New.aspx?id=" + gone), "deleteButton");
-        Assert.DoesNotContain("A3 gone", b.Get($"Vote/poll_red.aspx?sid={sid}&id={keep}"));
+        Assert.DoesNotContain("Candidate gone", b.Get($"Vote/poll_red.aspx?sid={sid}&id={keep}"));
     }
 
     [Fact]
-    public void A4_CandidatesMoveUpAndDown()
+    public void CandidatesMoveUpAndDown()
     {
-        var sid = Subject("A4 " + Key, -1);
-        Stack.Sql($"insert into vote_candidate(sid, username, orderid) values({sid}, 'A4 low', 1); insert into vote_candidate(sid, username, orderid) values({sid}, 'A4 high', 2)");
-        var low = Stack.Sql("select id from vote_candidate where username='A4 low' and sid=" + sid);
+        var sid = Subject("Order " + Key, -1);
+        Stack.Sql($"insert into vote_candidate(sid, username, orderid) values({sid}, 'Order low', 1); insert into vote_candidate(sid, username, orderid) values({sid}, 'Order high', 2)");
+        var low = Stack.Sql("select id from vote_candidate where username='Order low' and sid=" + sid);
         var b = new Browser();
         string Order() => string.Concat(Regex.Matches(b.Post(b.Get("Admin/Vote_Candidate_Lists.aspx"), "$ddl_subject", ("ddl_subject", sid.ToString())),
-            "A4 (low|high)").Cast<Match>().Select(m => m.Groups[1].Value[0]));
+            "Order (low|high)").Cast<Match>().Select(m => m.Groups[1].Value[0]));
         Assert.Equal("hl", Order());
         b.Get($"Admin/Vote_Candidate_Lists.aspx?t=up&sid={sid}&id={low}");
         Assert.Equal("lh", Order());
@@ -119,21 +119,21 @@ public class AdminSubjectTests
     }
 
     [Fact]
-    public void A5_UsersAreAddedSearchedAndDeleted()
+    public void UsersAreAddedSearchedAndDeleted()
     {
         var b = new Browser();
         var page = b.Get("Admin/Vote_Users_Lists.aspx");
         var box = Boxes(page);
-        page = b.Post(page, "btn_add", (box[0], "A5 " + Key), (box[1], "s5" + Key), (box[2], "dept5"), (box[3], "pw"));
+        page = b.Post(page, "btn_add", (box[0], "User " + Key), (box[1], "s5" + Key), (box[2], "dept5"), (box[3], "pw"));
         page = b.Post(page, "btn_search", ("txt_key", "s5" + Key));
-        Assert.Contains("A5 " + Key, page);
+        Assert.Contains("User " + Key, page);
         Assert.NotEqual("pw", Stack.Sql("select pwd from vote_users where staffcode=@p", P("s5" + Key)));
         var id = Stack.Sql("select id from vote_users where staffcode=@p", P("s5" + Key));
-        Assert.DoesNotContain("A5 " + Key, b.Post(page, "$lb_delete", ("hf_ids", id.ToString())));
+        Assert.DoesNotContain("User " + Key, b.Post(page, "$lb_delete", ("hf_ids", id.ToString())));
     }
 
     [Fact]
-    public void A5_RowWithoutNameIsNotAdded()
+    public void RowWithoutNameIsNotAdded()
     {
         var b = new Browser();
         var page = b.Get("Admin/Vote_Users_Lists.aspx");
@@ -155,25 +155,25 @@ public class AdminSubjectTests
     }
 
     [Fact]
-    public void A6_ExcelUploadAddsUsers()
+    public void ExcelUploadAddsUsers()
     {
-        Assert.Contains("alert(", Upload("users.xlsx", Xlsx(new[] { "姓名", "员工号", "部门", "密码" }, new[] { "A6 " + Key, "s6" + Key, "dept6", "pw" })));
-        Assert.Equal("A6 " + Key, Stack.Sql("select username from vote_users where staffcode=@p", P("s6" + Key)));
+        Assert.Contains("alert(", Upload("users.xlsx", Xlsx(new[] { "姓名", "员工号", "部门", "密码" }, new[] { "Imported " + Key, "s6" + Key, "dept6", "pw" })));
+        Assert.Equal("Imported " + Key, Stack.Sql("select username from vote_users where staffcode=@p", P("s6" + Key)));
         Assert.NotEqual("pw", Stack.Sql("select pwd from vote_users where staffcode=@p", P("s6" + Key)));
     }
 
     [Fact]
-    public void A6_OnlySpreadsheetsAreSaved()
+    public void OnlySpreadsheetsAreSaved()
     {
         Assert.Contains("alert(", Upload("users.csv", new byte[] { 65, 10 }));
         Assert.Empty(Directory.GetFiles(Path.Combine(stack.Site, "temp"), "*.csv"));
     }
 
     [Fact]
-    public void A6_FailedImportKeepsTheVoters()
+    public void FailedImportKeepsTheVoters()
     {
-        Stack.Sql("insert into vote_users(username, staffcode) values('A6 kept', @p)", P("k6" + Key));
-        Upload("nodept.xlsx", Xlsx(new[] { "姓名", "员工号", "密码" }, new[] { "A6 bad", "b6" + Key, "pw" }), true);
+        Stack.Sql("insert into vote_users(username, staffcode) values('Imported kept', @p)", P("k6" + Key));
+        Upload("nodept.xlsx", Xlsx(new[] { "姓名", "员工号", "密码" }, new[] { "Imported bad", "b6" + Key, "pw" }), true);
         Assert.Equal(1, Stack.Sql("select count(*) from vote_users where staffcode=@p", P("k6" + Key)));
     }
 

@@ -4,7 +4,7 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
 
-/// <summary>O1 AdmEditItems.aspx (with VoteInput.ascx, AdmList.aspx) and O2 showResult.aspx, older-version screens.</summary>
+/// <summary>AdmEditItems.aspx (with VoteInput.ascx, AdmList.aspx) and showResult.aspx, older-version screens.</summary>
 [Collection("stack")]
 public class OlderVersionTests
 {

@@ -4,7 +4,7 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
 
-/// <summary>L1: the Microsoft Vote control on the example site examples/Poll (poll.xml, poll.sql).</summary>
+/// <summary>The Microsoft Vote control on the example site examples/Poll (poll.xml, poll.sql).</summary>
 [Collection("stack")]
 public class PollExampleTests
 {
