@@ -10,15 +10,15 @@ using T = Microsoft.SqlServer.TransactSql.ScriptDom.TSqlTokenType;
 /// <summary>One session's PostgreSQL connection, transaction and batch state.</summary>
 partial class Engine : IDisposable
 {
-    public NpgsqlConnection C; public string Db;
+    public NpgsqlConnection Conn; public string Db;
     long tx, txId; string bulkTable; bool fmtOnly; long rowCount;
-    Dictionary<string, object> V = new(StringComparer.OrdinalIgnoreCase);
-    readonly Dictionary<string, DataTypeReference> VT = new(StringComparer.OrdinalIgnoreCase);
-    Wr W = new();
+    Dictionary<string, object> Vars = new(StringComparer.OrdinalIgnoreCase);
+    readonly Dictionary<string, DataTypeReference> VarTypes = new(StringComparer.OrdinalIgnoreCase);
+    TdsWriter Out = new();
 
-    public void Dispose() => C?.Dispose();
+    public void Dispose() => Conn?.Dispose();
 
-    public void Open(string db) { C?.Dispose(); C = Program.Connect(db); Db = db; tx = 0; }
+    public void Open(string db) { Conn?.Dispose(); Conn = Program.Connect(db); Db = db; tx = 0; }
 
     public void Reset(string loginDb)
     {
@@ -27,20 +27,20 @@ partial class Engine : IDisposable
     }
 
     /// <summary>Runs a batch (or a stored procedure when proc is set); on an error writes ERROR and DONE and returns the message.</summary>
-    public string Batch(string sql, Wr w, Dictionary<string, object> vars = null, string proc = null, List<(string, object)> args = null)
+    public string Batch(string sql, TdsWriter w, Dictionary<string, object> vars = null, string proc = null, List<(string, object)> args = null)
     {
-        W = w ?? new Wr(); V = vars ?? new(StringComparer.OrdinalIgnoreCase); fmtOnly = false; VT.Clear();
+        Out = w ?? new TdsWriter(); Vars = vars ?? new(StringComparer.OrdinalIgnoreCase); fmtOnly = false; VarTypes.Clear();
         try
         {
             if (proc != null) Exec(proc, args);
             else Text(sql);
-            if (W.M.Length == 0) W.Done(0);
+            if (Out.Buffer.Length == 0) Out.Done(0);
             return null;
         }
         catch (Exception e)
         {
             var msg = e is PostgresException p ? p.MessageText : e.Message;
-            W.Error(msg); W.Done(2);
+            Out.Error(msg); Out.Done(2);
             return msg;
         }
     }
@@ -48,7 +48,7 @@ partial class Engine : IDisposable
     void Text(string sql)
     {
         var m = Regex.Match(sql, @"^\s*insert\s+bulk\s+(\S+?)\s*\(", RegexOptions.IgnoreCase);
-        if (m.Success) { bulkTable = Plain(m.Groups[1].Value); W.Done(0); return; }
+        if (m.Success) { bulkTable = Plain(m.Groups[1].Value); Out.Done(0); return; }
         m = Regex.Match(sql, @"exec\s+\S*sp_tablecollations_\d+\s+N?'([^']*)'\s*$", RegexOptions.IgnoreCase);
         if (m.Success) sql = sql.Substring(0, m.Index);
         Script(sql);
@@ -71,22 +71,22 @@ partial class Engine : IDisposable
         {
             case BeginEndBlockStatement b: foreach (var x in b.StatementList.Statements) Run(x); break;
             case IfStatement i:
-                if (Convert.ToInt32(Scalar("select case when " + Tr(i, out var ps, from: i.FirstTokenIndex + 1, to: i.ThenStatement.FirstTokenIndex) + " then 1 else 0 end", ps)) == 1) Run(i.ThenStatement);
+                if (Convert.ToInt32(Scalar("select case when " + ToPostgres(i, out var ps, from: i.FirstTokenIndex + 1, to: i.ThenStatement.FirstTokenIndex) + " then 1 else 0 end", ps)) == 1) Run(i.ThenStatement);
                 else if (i.ElseStatement != null) Run(i.ElseStatement);
                 break;
             case DeclareVariableStatement d:
-                foreach (var x in d.Declarations) { VT[x.VariableName.Value] = x.DataType; V[x.VariableName.Value] = x.Value == null ? null : Eval(x.Value, x.DataType); }
+                foreach (var x in d.Declarations) { VarTypes[x.VariableName.Value] = x.DataType; Vars[x.VariableName.Value] = x.Value == null ? null : Eval(x.Value, x.DataType); }
                 break;
-            case SetVariableStatement sv: V[sv.Variable.Name] = Eval(sv.Expression, VT.GetValueOrDefault(sv.Variable.Name)); break;
+            case SetVariableStatement sv: Vars[sv.Variable.Name] = Eval(sv.Expression, VarTypes.GetValueOrDefault(sv.Variable.Name)); break;
             case PredicateSetStatement p: if ((p.Options & SetOptions.FmtOnly) != 0) fmtOnly = p.IsOn; break;
             case SetOnOffStatement or SetCommandStatement or SetTransactionIsolationLevelStatement or SetRowCountStatement or SetTextSizeStatement: break;
-            case UseStatement u: var old = Db; Open(u.DatabaseName.Value); W.Env(1, Db, old); W.Done(0); break;
-            case BackupDatabaseStatement bk: Backup(bk.DatabaseName.Value, ((StringLiteral)bk.Devices[0].PhysicalDevice).Value); W.Done(0); break;
+            case UseStatement u: var old = Db; Open(u.DatabaseName.Value); Out.Env(1, Db, old); Out.Done(0); break;
+            case BackupDatabaseStatement bk: Backup(bk.DatabaseName.Value, ((StringLiteral)bk.Devices[0].PhysicalDevice).Value); Out.Done(0); break;
             case ProcedureStatementBody p: SaveProc(p); break;
             case DropProcedureStatement dp:
                 EnsureProcs();
                 foreach (var o in dp.Objects) Sql("delete from __procs where name=$1", o.BaseIdentifier.Value.ToLowerInvariant());
-                W.Done(0); break;
+                Out.Done(0); break;
             case ExecuteStatement ex when ex.ExecuteSpecification.ExecutableEntity is ExecutableProcedureReference pr:
                 Exec(pr.ProcedureReference.ProcedureReference.Name.BaseIdentifier.Value,
                     pr.Parameters.Select(a => (a.Variable?.Name, Eval(a.ParameterValue, null))).ToList());
@@ -96,13 +96,13 @@ partial class Engine : IDisposable
                 foreach (SelectSetVariable e in q.SelectElements)
                     for (int k = e.FirstTokenIndex; k < e.Expression.FirstTokenIndex; k++) skip[k] = "";
                 object[] last = null;
-                using (var rd = Cmd(Tr(s, out var sp, skip), sp).ExecuteReader())
+                using (var rd = Cmd(ToPostgres(s, out var sp, skip), sp).ExecuteReader())
                     while (rd.Read()) { last = new object[rd.FieldCount]; for (int k = 0; k < last.Length; k++) last[k] = Val(rd, k); }
-                if (last != null) for (int k = 0; k < last.Length; k++) V[((SelectSetVariable)q.SelectElements[k]).Variable.Name] = last[k];
+                if (last != null) for (int k = 0; k < last.Length; k++) Vars[((SelectSetVariable)q.SelectElements[k]).Variable.Name] = last[k];
                 break;
-            case TruncateTableStatement: Query(Tr(s, out var tp) + " restart identity", tp); break;
+            case TruncateTableStatement: Query(ToPostgres(s, out var tp) + " restart identity", tp); break;
             default:
-                var sql = Tr(s, out var qp, EmptyToZero(s));
+                var sql = ToPostgres(s, out var qp, EmptyToZero(s));
                 if (fmtOnly && s is SelectStatement) sql += " limit 0";
                 Query(sql, qp);
                 break;
@@ -111,13 +111,13 @@ partial class Engine : IDisposable
 
     object Eval(ScalarExpression e, DataTypeReference type)
     {
-        var x = Tr(e, out var ps);
-        return Scalar("select " + (type == null ? x : "cast((" + x + ") as " + Tr(type, out _) + ")"), ps);
+        var x = ToPostgres(e, out var ps);
+        return Scalar("select " + (type == null ? x : "cast((" + x + ") as " + ToPostgres(type, out _) + ")"), ps);
     }
 
     NpgsqlCommand Cmd(string sql, List<object> ps)
     {
-        var c = new NpgsqlCommand(sql, C);
+        var c = new NpgsqlCommand(sql, Conn);
         foreach (var v in ps)
         {
             var p = new NpgsqlParameter { Value = v ?? DBNull.Value };
@@ -175,12 +175,12 @@ partial class Engine : IDisposable
                 var n = rd.GetName(i);
                 cols[i] = ColFor(n == "?column?" ? "" : n, rd.GetFieldType(i), rows, i);
             }
-            W.Rows(cols, rows); W.Done(0x10, 0xC1, rowCount = rows.Count);
+            Out.Rows(cols, rows); Out.Done(0x10, 0xC1, rowCount = rows.Count);
         } while (rd.NextResult());
         if (!sets)
         {
-            if (rd.RecordsAffected >= 0) W.Done(0x10, 0xC5, rowCount = rd.RecordsAffected);
-            else W.Done(0);
+            if (rd.RecordsAffected >= 0) Out.Done(0x10, 0xC5, rowCount = rd.RecordsAffected);
+            else Out.Done(0);
         }
     }
 
@@ -221,8 +221,8 @@ partial class Engine : IDisposable
             if (string.IsNullOrEmpty(n)) { if (k < names.Length) vars[names[k]] = v; }
             else vars[n] = v;
         }
-        var saved = V; V = vars;
-        try { Script(body); } finally { V = saved; }
+        var saved = Vars; Vars = vars;
+        try { Script(body); } finally { Vars = saved; }
     }
 
     void EnsureProcs() => Sql("create table if not exists __procs(name text primary key, params text, body text)");
@@ -234,7 +234,7 @@ partial class Engine : IDisposable
         EnsureProcs();
         Sql("insert into __procs values($1,$2,$3) on conflict (name) do update set params=excluded.params, body=excluded.body",
             p.ProcedureReference.Name.BaseIdentifier.Value.ToLowerInvariant(), string.Join(",", p.Parameters.Select(x => x.VariableName.Value)), body);
-        W.Done(0);
+        Out.Done(0);
     }
 
     /// <summary>The third result of SqlBulkCopy's first batch: one row per column of the table.</summary>
@@ -245,7 +245,7 @@ partial class Engine : IDisposable
             while (rd.Read()) rows.Add(new object[] { rd.GetInt32(0), rd.GetString(1), null, null });
         var cols = new[] { new Col { Name = "colid", Type = 0x26, Len = 4 }, new Col { Name = "name", Type = 0xE7, Len = 8000 },
             new Col { Name = "tds_collation", Type = 0xE7, Len = 8000 }, new Col { Name = "collation_name", Type = 0xE7, Len = 8000 } };
-        W.Rows(cols, rows); W.Done(0x10, 0xC1, rows.Count);
+        Out.Rows(cols, rows); Out.Done(0x10, 0xC1, rows.Count);
     }
 
     void Backup(string db, string path)
@@ -260,7 +260,7 @@ partial class Engine : IDisposable
     }
 
     /// <summary>Transaction manager request: begin (5), commit (7), rollback (8).</summary>
-    public void TxRequest(Rd r, Wr w)
+    public void TxRequest(TdsReader r, TdsWriter w)
     {
         int kind = r.U16();
         if (kind == 5) { Sql("begin"); tx = ++txId; w.EnvTx(8, tx); }
@@ -273,7 +273,7 @@ partial class Engine : IDisposable
     }
 
     /// <summary>BulkLoad packet after `insert bulk T (...)`: COLMETADATA, ROWs, DONE; inserts the rows into T.</summary>
-    public void BulkLoad(Rd r, Wr w)
+    public void BulkLoad(TdsReader r, TdsWriter w)
     {
         if (r.U8() != 0x81) throw new Exception("bulk load without COLMETADATA");
         var cols = new Col[r.U16()];

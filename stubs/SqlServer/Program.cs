@@ -1,5 +1,5 @@
 // Stand-in for Microsoft SQL Server, used only so the site can run here: a TDS server on 127.0.0.1 that hands
-// every statement to PostgreSQL. Usage: SqlServer.dll [--port 1433] [--pg "<npgsql conn string>"] [--db-prefix P]
+// every statement to PostgreSQL. Usage: SqlServer.dll [--port 1433] [--pg "<npgsql conn string>"] [--db-prefix Pos]
 // [--run-sql file.sql --database name]
 using System.Net;
 using System.Net.Sockets;

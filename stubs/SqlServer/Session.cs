@@ -18,15 +18,15 @@ class Session
             {
                 var (type, status, data) = m.Value;
                 if (type == 0x12) { Send(PreLogin()); continue; }
-                var w = new Wr();
+                var w = new TdsWriter();
                 try
                 {
                     if ((status & 0x08) != 0 && e != null) e.Reset(loginDb);
-                    var r = new Rd(data);
+                    var r = new TdsReader(data);
                     switch (type)
                     {
                         case 0x10: Login(r, w); break;
-                        case 0x01: r.SkipHeaders(); e.Batch(Encoding.Unicode.GetString(data, r.P, data.Length - r.P), w); break;
+                        case 0x01: r.SkipHeaders(); e.Batch(Encoding.Unicode.GetString(data, r.Pos, data.Length - r.Pos), w); break;
                         case 0x03: r.SkipHeaders(); Rpc(r, w); break;
                         case 0x0E: r.SkipHeaders(); e.TxRequest(r, w); break;
                         case 0x07: e.BulkLoad(r, w); break;
@@ -88,11 +88,11 @@ class Session
         return b.ToArray();
     }
 
-    void Login(Rd r, Wr w)
+    void Login(TdsReader r, TdsWriter w)
     {
-        int size = BitConverter.ToInt32(r.B, 8);
-        int ib = BitConverter.ToUInt16(r.B, 68), cch = BitConverter.ToUInt16(r.B, 70);
-        if (cch > 0) loginDb = Encoding.Unicode.GetString(r.B, ib, cch * 2);
+        int size = BitConverter.ToInt32(r.Data, 8);
+        int ib = BitConverter.ToUInt16(r.Data, 68), cch = BitConverter.ToUInt16(r.Data, 70);
+        if (cch > 0) loginDb = Encoding.Unicode.GetString(r.Data, ib, cch * 2);
         e = new Engine(); e.Open(loginDb);
         w.Env(1, loginDb, "master");
         w.U8(0xE3); w.U16(8); w.U8(7); w.U8(5); w.Collation(); w.U8(0);
@@ -103,7 +103,7 @@ class Session
         w.Done(0);
     }
 
-    void Rpc(Rd r, Wr w)
+    void Rpc(TdsReader r, TdsWriter w)
     {
         while (r.More)
         {
@@ -112,12 +112,12 @@ class Session
             else name = r.Str(nl);
             r.U16();
             var ps = new List<(string, object)>();
-            while (r.More && r.B[r.P] != 0xFF && r.B[r.P] != 0x80 && r.B[r.P] != 0xFE)
+            while (r.More && r.Data[r.Pos] != 0xFF && r.Data[r.Pos] != 0x80 && r.Data[r.Pos] != 0xFE)
             {
                 var pn = r.BVar(); int flags = r.U8(); var c = r.TypeInfo(); var v = r.Value(c);
                 ps.Add((pn.StartsWith('@') || pn == "" ? pn : "@" + pn, (flags & 2) != 0 ? null : v));
             }
-            if (r.More) r.P++;
+            if (r.More) r.Pos++;
             if (name.Equals("sp_executesql", StringComparison.OrdinalIgnoreCase))
             {
                 var vars = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);

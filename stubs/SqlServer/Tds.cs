@@ -5,19 +5,19 @@ using System.Text;
 class Col { public string Name = ""; public byte Type; public int Len; public int Scale; }
 
 /// <summary>Reads a client message: ALL_HEADERS, TYPE_INFO and values of RPC parameters and bulk rows.</summary>
-class Rd
+class TdsReader
 {
-    public byte[] B; public int P;
-    public Rd(byte[] b) { B = b; }
-    public bool More => P < B.Length;
-    public int U8() => B[P++];
-    public int U16() { P += 2; return BitConverter.ToUInt16(B, P - 2); }
-    public int I32() { P += 4; return BitConverter.ToInt32(B, P - 4); }
-    public long I64() { P += 8; return BitConverter.ToInt64(B, P - 8); }
-    public byte[] Bytes(int n) { var r = B.AsSpan(P, n).ToArray(); P += n; return r; }
-    public string Str(int chars) { var s = Encoding.Unicode.GetString(B, P, chars * 2); P += chars * 2; return s; }
+    public byte[] Data; public int Pos;
+    public TdsReader(byte[] b) { Data = b; }
+    public bool More => Pos < Data.Length;
+    public int U8() => Data[Pos++];
+    public int U16() { Pos += 2; return BitConverter.ToUInt16(Data, Pos - 2); }
+    public int I32() { Pos += 4; return BitConverter.ToInt32(Data, Pos - 4); }
+    public long I64() { Pos += 8; return BitConverter.ToInt64(Data, Pos - 8); }
+    public byte[] Bytes(int n) { var r = Data.AsSpan(Pos, n).ToArray(); Pos += n; return r; }
+    public string Str(int chars) { var s = Encoding.Unicode.GetString(Data, Pos, chars * 2); Pos += chars * 2; return s; }
     public string BVar() => Str(U8());
-    public void SkipHeaders() => P += BitConverter.ToInt32(B, P);
+    public void SkipHeaders() => Pos += BitConverter.ToInt32(Data, Pos);
 
     static readonly Dictionary<int, int> Fixed = new() { [0x30] = 1, [0x32] = 1, [0x34] = 2, [0x38] = 4, [0x3A] = 4, [0x3B] = 4, [0x3C] = 8, [0x3D] = 8, [0x3E] = 8, [0x7A] = 4, [0x7F] = 8 };
 
@@ -29,7 +29,7 @@ class Rd
         {
             case 0x24: case 0x26: case 0x68: case 0x6D: case 0x6E: case 0x6F: c.Len = U8(); break;
             case 0x6A: case 0x6C: c.Len = U8(); U8(); c.Scale = U8(); break;
-            case 0xE7: case 0xEF: case 0xA7: case 0xAF: c.Len = U16(); P += 5; break;
+            case 0xE7: case 0xEF: case 0xA7: case 0xAF: c.Len = U16(); Pos += 5; break;
             case 0xA5: case 0xAD: c.Len = U16(); break;
             default: throw new NotSupportedException("TDS type 0x" + c.Type.ToString("X2") + " is not supported by this stand-in");
         }
@@ -75,24 +75,24 @@ class Rd
 }
 
 /// <summary>Builds the tokens of one server response.</summary>
-class Wr
+class TdsWriter
 {
-    public MemoryStream M = new();
+    public MemoryStream Buffer = new();
     long lastDone = -1;
-    public void U8(int v) => M.WriteByte((byte)v);
+    public void U8(int v) => Buffer.WriteByte((byte)v);
     public void U16(int v) { U8(v); U8(v >> 8); }
     public void I32(int v) { U16(v); U16(v >> 16); }
     public void I64(long v) { I32((int)v); I32((int)(v >> 32)); }
-    public void Uni(string s) => M.Write(Encoding.Unicode.GetBytes(s));
+    public void Uni(string s) => Buffer.Write(Encoding.Unicode.GetBytes(s));
     public void BVar(string s) { U8(s.Length); Uni(s); }
 
     public void Done(int status, int curCmd = 0, long count = 0, int token = 0xFD)
-    { lastDone = M.Position; U8(token); U16(status | 1); U16(curCmd); I64(count); }
+    { lastDone = Buffer.Position; U8(token); U16(status | 1); U16(curCmd); I64(count); }
 
     /// <summary>The response's last DONE loses its MORE bit.</summary>
     public byte[] Finish()
     {
-        var b = M.ToArray();
+        var b = Buffer.ToArray();
         if (lastDone >= 0) b[lastDone + 1] &= 0xFE;
         return b;
     }
@@ -113,7 +113,7 @@ class Wr
         if (type == 8) { U8(8); I64(id); U8(0); } else { U8(0); U8(8); I64(id); }
     }
 
-    public void Collation() => M.Write(Tds.CollationBytes);
+    public void Collation() => Buffer.Write(Tds.CollationBytes);
 
     /// <summary>COLMETADATA and ROW tokens for one result set; types are INTN, BITN, FLTN, DATETIMN or NVARCHAR.</summary>
     public void Rows(Col[] cols, List<object[]> rows)
@@ -137,10 +137,10 @@ class Wr
                     {
                         if (v == null) { I64(-1); continue; }
                         var b = Encoding.Unicode.GetBytes((string)v);
-                        I64(b.Length); if (b.Length > 0) { I32(b.Length); M.Write(b); } I32(0);
+                        I64(b.Length); if (b.Length > 0) { I32(b.Length); Buffer.Write(b); } I32(0);
                     }
                     else if (v == null) U16(0xFFFF);
-                    else { var b = Encoding.Unicode.GetBytes((string)v); U16(b.Length); M.Write(b); }
+                    else { var b = Encoding.Unicode.GetBytes((string)v); U16(b.Length); Buffer.Write(b); }
                     continue;
                 }
                 if (v == null) { U8(0); continue; }
@@ -149,7 +149,7 @@ class Wr
                 {
                     case 0x26: if (c.Len == 4) I32(Convert.ToInt32(v)); else I64(Convert.ToInt64(v)); break;
                     case 0x68: U8((bool)v ? 1 : 0); break;
-                    case 0x6D: M.Write(BitConverter.GetBytes(Convert.ToDouble(v))); break;
+                    case 0x6D: Buffer.Write(BitConverter.GetBytes(Convert.ToDouble(v))); break;
                     case 0x6F:
                         var d = (DateTime)v; int days = (d.Date - Tds.Epoch).Days;
                         long t = (long)Math.Round((d - d.Date).Ticks / 10000.0 * 0.3);

@@ -22,13 +22,13 @@ partial class Engine
     const string SysObjects = "(select table_name::text as name, 'U'::text as type from information_schema.tables where table_schema='public' and table_type='BASE TABLE' and table_name<>'__procs') sysobjects";
 
     /// <summary>PostgreSQL text of a fragment; its variables become $n with their values in ps.</summary>
-    string Tr(TSqlFragment f, out List<object> ps, Dictionary<int, string> swap = null, int from = -1, int to = -1)
+    string ToPostgres(TSqlFragment f, out List<object> ps, Dictionary<int, string> swap = null, int from = -1, int to = -1)
     {
         ps = new();
-        return Tr(f.ScriptTokenStream, from < 0 ? f.FirstTokenIndex : from, to < 0 ? f.LastTokenIndex + 1 : to, ps, new List<string>(), swap);
+        return ToPostgres(f.ScriptTokenStream, from < 0 ? f.FirstTokenIndex : from, to < 0 ? f.LastTokenIndex + 1 : to, ps, new List<string>(), swap);
     }
 
-    string Tr(IList<TSqlParserToken> t, int from, int to, List<object> ps, List<string> names, Dictionary<int, string> swap = null)
+    string ToPostgres(IList<TSqlParserToken> t, int from, int to, List<object> ps, List<string> names, Dictionary<int, string> swap = null)
     {
         var sb = new StringBuilder(); string limit = null;
         bool Is(int i, T k) => i < to && t[i].TokenType == k;
@@ -36,7 +36,7 @@ partial class Engine
         int Close(int i) { for (int d = 0; i < to; i++) if (t[i].TokenType == T.LeftParenthesis) d++; else if (t[i].TokenType == T.RightParenthesis && --d == 0) return i; return to - 1; }
         int Prev(int i) { for (i--; i > from && t[i].TokenType is T.WhiteSpace or T.SingleLineComment or T.MultilineComment; i--) ; return i; }
         static bool IsStr(TSqlParserToken k) => k.TokenType is T.AsciiStringLiteral or T.UnicodeStringLiteral;
-        string Sub(int a, int b) => Tr(t, a, b, ps, names);
+        string Sub(int a, int b) => ToPostgres(t, a, b, ps, names);
         for (int i = from; i < to; i++)
         {
             if (swap != null && swap.TryGetValue(i, out var sw)) { sb.Append(sw); continue; }
@@ -49,7 +49,7 @@ partial class Engine
                 else if (lx.StartsWith("@@")) x = "null";
                 else
                 {
-                    if (!V.TryGetValue(x, out var v)) throw new Exception($"Must declare the scalar variable \"{x}\".");
+                    if (!Vars.TryGetValue(x, out var v)) throw new Exception($"Must declare the scalar variable \"{x}\".");
                     int k = names.FindIndex(s => s.Equals(x, StringComparison.OrdinalIgnoreCase));
                     if (k < 0) { names.Add(x); ps.Add(v); k = names.Count - 1; }
                     x = "$" + (k + 1);
@@ -115,7 +115,7 @@ partial class Engine
         if (target is not NamedTableReference table) return null;
         var swap = new Dictionary<int, string>();
         foreach (var (c, e) in pairs)
-            if ((e is VariableReference r && V.GetValueOrDefault(r.Name) is "" || e is StringLiteral { Value: "" }) &&
+            if ((e is VariableReference r && Vars.GetValueOrDefault(r.Name) is "" || e is StringLiteral { Value: "" }) &&
                 Scalar("select 1 from information_schema.columns where table_schema='public' and table_name=$1 and column_name=$2 and data_type in ('smallint','integer','bigint')",
                     new() { Plain(table.SchemaObject.BaseIdentifier.Value), Plain(c.MultiPartIdentifier.Identifiers[^1].Value) }) != null)
                 swap[e.FirstTokenIndex] = "0";
