@@ -36,7 +36,6 @@ namespace vote
 				int idInt = Convert.ToInt32(id);
 				this.ViewState["titleId"] = idInt;
 				IEnumerator itor = Comm.getItemsId(idInt).GetEnumerator();
-				Voteitem vote = new Voteitem();
 				int i=0;
 				while(itor.MoveNext())
 				{

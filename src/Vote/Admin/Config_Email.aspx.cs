@@ -56,16 +56,16 @@ namespace Helpdesk.Admin
         {
             DataTable dtemail = Helper.ReadConfigXml(xmlpath);
 
-            this.txt_username.Text = Helper.ReadConfigValue(dtemail,"username").ToString();
-            this.txt_pwd.Text = Helper.ReadConfigValue(dtemail,"password").ToString();
-            this.txt_smtp.Text = Helper.ReadConfigValue(dtemail,"smtp").ToString();
-            this.txt_mail.Text = Helper.ReadConfigValue(dtemail,"mail").ToString();
-            this.txt_friendlyname.Text = Helper.ReadConfigValue(dtemail,"friendlyname").ToString();
-            this.txt_port.Text = Helper.ReadConfigValue(dtemail,"port").ToString();
+            this.txt_username.Text = Helper.ReadConfigValue(dtemail,"username");
+            this.txt_pwd.Text = Helper.ReadConfigValue(dtemail,"password");
+            this.txt_smtp.Text = Helper.ReadConfigValue(dtemail,"smtp");
+            this.txt_mail.Text = Helper.ReadConfigValue(dtemail,"mail");
+            this.txt_friendlyname.Text = Helper.ReadConfigValue(dtemail,"friendlyname");
+            this.txt_port.Text = Helper.ReadConfigValue(dtemail,"port");
 
-            this.cb_isssl.Checked = Helper.ReadConfigValue(dtemail,"isssl").ToString() == "1" ? true : false;
+            this.cb_isssl.Checked = Helper.ReadConfigValue(dtemail,"isssl") == "1" ? true : false;
 
-            this.txt_organizer.Text = Helper.ReadConfigValue(dtemail, "organizer").ToString();
+            this.txt_organizer.Text = Helper.ReadConfigValue(dtemail, "organizer");
         
         
         

@@ -49,7 +49,7 @@ namespace Vote.Vote
             {
                 string key = "vote_" + sid.ToString();
                 string sql = " select * from vote_subject   WITH(NOLOCK)  where id=" + sid.ToString();
-                DataSet ds = Helper.GetCache(key, sql) as DataSet;
+                DataSet ds = Helper.GetCache(key, sql);
                 if (ds.Tables[0].Rows.Count > 0)
                 {
                     try
@@ -116,13 +116,8 @@ namespace Vote.Vote
                 
                 
 
-                string temp = "";
                 //第一步取得客户端真实IP，
-                temp = Request.ServerVariables["REMOTE_ADDR"];
-
-
-
-                txt_ip.Text = temp;
+                txt_ip.Text = Request.ServerVariables["REMOTE_ADDR"];
 
 
 

@@ -29,7 +29,7 @@ namespace Vote.Vote
                 string id = Request.QueryString["id"];
                 string key = "candidate_id_" + id + "_" + sid;
                 string sql = " select * from vote_candidate  WITH(NOLOCK)  where id=" + int.Parse(id) + " and sid=" + int.Parse(sid);
-                DataSet ds = Helper.GetCache(key, sql) as DataSet;
+                DataSet ds = Helper.GetCache(key, sql);
              
                 fv_detail.DataSource = ds; //如果使用类型化DataSet作为源，则默认插入模板将不会显示
                 fv_detail.DataBind();
