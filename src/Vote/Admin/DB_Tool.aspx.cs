@@ -60,7 +60,7 @@ namespace Helpdesk.Admin
             string[] s = File.ReadAllText(Server.MapPath("~/app_data/keep_db.txt")).ToLower().Split(new[] { '\r', '\n', ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
            
 
-            string str2 = "";
+            string sql = "";
             SqlDataReader reader = DBHelper.Instance.ExeDataReader(" select name from sysobjects where type='U' ");
             string tbname = "";
             while (reader.Read())
@@ -71,11 +71,11 @@ namespace Helpdesk.Admin
                 {
                     continue ;
                 }
-                str2 = str2 + " truncate table " + tbname + " ; ";
+                sql = sql + " truncate table " + tbname + " ; ";
             }
             reader.Close();
 
-            return str2;
+            return sql;
         
         }
 

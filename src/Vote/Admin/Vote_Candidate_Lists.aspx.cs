@@ -19,25 +19,23 @@ namespace Vote.Admin
           if (Request["t"] == "up")
           {
             string sid = ParseId(Request["sid"]);
-            string id1 = ParseId(Request["id"]);
-
-            string id2 = id1;  
-            string orderid2 = DBHelper.Instance.ExeScalar(" select orderid from vote_candidate where id=" + id2)?.ToString() ?? "";
+            string id = ParseId(Request["id"]);
+            string orderid = DBHelper.Instance.ExeScalar(" select orderid from vote_candidate where id=" + id)?.ToString() ?? "";
             sql = " SELECT id, min(orderid) as orderid " +
                   " from vote_candidate where sid=" + sid +
-                  " and orderid>'" + orderid2 + "' " +
+                  " and orderid>'" + orderid + "' " +
                   " group by id order by orderid desc, " +
                   " ID desc ";
             var dt = DBHelper.Instance.ExeDataSet(sql).Tables[0];
             var c = dt.Rows.Count;
             if (c > 0)
             {
-              var id11 = dt.Rows[c-1]["id"].ToString();
-              var orderid1 = dt.Rows[c - 1]["orderid"].ToString();
+              var swapid = dt.Rows[c-1]["id"].ToString();
+              var swaporderid = dt.Rows[c - 1]["orderid"].ToString();
 
               sql = "";
-              sql += " update vote_candidate set orderid=" + orderid1 + " where id=" + id2 + "; ";
-              sql += " update vote_candidate set orderid=" + orderid2 + " where id=" + id11 + "; ";
+              sql += " update vote_candidate set orderid=" + swaporderid + " where id=" + id + "; ";
+              sql += " update vote_candidate set orderid=" + orderid + " where id=" + swapid + "; ";
               DBHelper.Instance.ExeNonquery(sql);
             }
             Response.End();
@@ -46,25 +44,23 @@ namespace Vote.Admin
           if (Request["t"] == "down")
           {
             string sid = ParseId(Request["sid"]);
-            string id1 = ParseId(Request["id"]);
-
-            string id2 = id1;
-            string orderid2 = DBHelper.Instance.ExeScalar(" select orderid from vote_candidate where id=" + id2)?.ToString() ?? "";
+            string id = ParseId(Request["id"]);
+            string orderid = DBHelper.Instance.ExeScalar(" select orderid from vote_candidate where id=" + id)?.ToString() ?? "";
             sql = " SELECT id, max(orderid) as orderid " +
                   " from vote_candidate where sid=" + sid +
-                  " and orderid<'" + orderid2 + "' " +
+                  " and orderid<'" + orderid + "' " +
                   " group by id order by orderid desc, " +
                   " ID desc ";
             var dt = DBHelper.Instance.ExeDataSet(sql).Tables[0];
             var c = dt.Rows.Count;
             if (c > 0)
             {
-              var id11 = dt.Rows[0]["id"].ToString();
-              var orderid1 = dt.Rows[0]["orderid"].ToString();
+              var swapid = dt.Rows[0]["id"].ToString();
+              var swaporderid = dt.Rows[0]["orderid"].ToString();
 
               sql = "";
-              sql += " update vote_candidate set orderid=" + orderid1 + " where id=" + id2 + "; ";
-              sql += " update vote_candidate set orderid=" + orderid2 + " where id=" + id11 + "; ";
+              sql += " update vote_candidate set orderid=" + swaporderid + " where id=" + id + "; ";
+              sql += " update vote_candidate set orderid=" + orderid + " where id=" + swapid + "; ";
               DBHelper.Instance.ExeNonquery(sql);
             }
             Response.End();

@@ -80,7 +80,7 @@ namespace Vote.Admin
                 orderid = "1";
             }
             orderid = (int.Parse(orderid) + 1).ToString();
-            var ppp = new SqlParameter[]{
+            var parameters = new SqlParameter[]{
                 new SqlParameter("@username",username.Text),
                 new SqlParameter("@staffcode",staffcode.Text),
                 new SqlParameter("@dept",dept.Text),
@@ -97,7 +97,7 @@ namespace Vote.Admin
               (@username,@staffcode,@dept,@intro,@image_small,@image_big,@sid,@orderid ) 
               select SCOPE_IDENTITY()
              ";
-            object id = DBHelper.Instance.ExeScalar(sql, ppp);
+            DBHelper.Instance.ExeScalar(sql, parameters);
             string CacheKey = "candidate";
             Cache.Remove(CacheKey);
             Response.Redirect("Vote_Candidate_Lists.aspx");
@@ -106,7 +106,7 @@ namespace Vote.Admin
 
         protected void btn_update_Click(object sender, EventArgs e)
         {
-            var ppp = new SqlParameter[]{
+            var parameters = new SqlParameter[]{
                 new SqlParameter("@id",Request.QueryString["id"]),
                 new SqlParameter("@username",username.Text),
                 new SqlParameter("@staffcode",staffcode.Text),
@@ -129,7 +129,7 @@ namespace Vote.Admin
           sid=@sid
           where  id=@id
              ";
-            DBHelper.Instance.ExeNonquery(sql, ppp);
+            DBHelper.Instance.ExeNonquery(sql, parameters);
             string CacheKey = "candidate";
             Cache.Remove(CacheKey);
             Response.Redirect("Vote_Candidate_Lists.aspx");

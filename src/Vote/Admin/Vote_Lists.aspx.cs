@@ -35,23 +35,22 @@ namespace Vote.Admin
             if (e.Row.RowType == DataControlRowType.DataRow)
             {
                 DataRowView drv = e.Row.DataItem as DataRowView;
-                GridViewRow gv = e.Row as GridViewRow;
-                ImageButton ibut = gv.FindControl("ImageButton1") as ImageButton;
+                ImageButton ibut = e.Row.FindControl("ImageButton1") as ImageButton;
 
-                var ipt = DateTime.Parse(drv["starttime"].ToString());
-                var ipt2 = DateTime.Parse(drv["endtime"].ToString());
-                Label l1 = e.Row.FindControl("stat") as Label;
-                if (ipt > now)
+                var starttime = DateTime.Parse(drv["starttime"].ToString());
+                var endtime = DateTime.Parse(drv["endtime"].ToString());
+                Label stat = e.Row.FindControl("stat") as Label;
+                if (starttime > now)
                 {
-                    l1.Text = "<font color=#333>投票未开始</font>";
+                    stat.Text = "<font color=#333>投票未开始</font>";
                 }
-                else if (ipt2 < now)
+                else if (endtime < now)
                 {
-                    l1.Text = "<font color=#808080>投票已结束</font>";
+                    stat.Text = "<font color=#808080>投票已结束</font>";
                 }
                 else
                 {
-                    l1.Text = "<font color=#ff0000>投票进行中</font>";
+                    stat.Text = "<font color=#ff0000>投票进行中</font>";
                 }
 
 
@@ -71,7 +70,7 @@ namespace Vote.Admin
             string sql = "";
 
 
-            if (e.CommandName.ToString() == "setcurrent")
+            if (e.CommandName == "setcurrent")
             {
                 var id = e.CommandArgument?.ToString() ?? "";
                 sql = @" declare @id int 

@@ -54,7 +54,7 @@ namespace Vote.Admin
                 {
                     new SqlCommand(" truncate table vote_users ", conn, tran).ExecuteNonQuery();
                 }
-                BuckCopy("vote_users", dt, tran);
+                BulkCopy("vote_users", dt, tran);
                 tran.Commit();
             }
 
@@ -62,9 +62,8 @@ namespace Vote.Admin
         }
 
         
-        public void BuckCopy(string strTableName, DataTable dtData, SqlTransaction tran)
+        public void BulkCopy(string strTableName, DataTable dtData, SqlTransaction tran)
         {
-            DataTable dt = new DataTable();
             using (SqlBulkCopy copy = new SqlBulkCopy(tran.Connection, SqlBulkCopyOptions.KeepIdentity, tran))
             {
                 copy.DestinationTableName = strTableName;

@@ -65,7 +65,7 @@ namespace Vote.Admin
             string dept = "";
             string pwd = "";
             string sql1 = "";
-            var ppp = new List<SqlParameter>();
+            var parameters = new List<SqlParameter>();
             for (int i = 1; i < Table1.Rows.Count; i++)
             {
                 name = (Table1.Rows[i].Cells[0].Controls[0] as TextBox).Text;
@@ -75,16 +75,16 @@ namespace Vote.Admin
                 if (name != "")
                 {
                     sql1 = sql1 + "  insert into vote_users(username,pwd,dept,staffcode)values(@name" + i + ",@pwd" + i + ", @dept" + i + ", @staffcode" + i + ") ;  ";
-                    ppp.Add(new SqlParameter("@name" + i, name));
-                    ppp.Add(new SqlParameter("@pwd" + i, UserHelper.HashPwd(staffcode, pwd)));
-                    ppp.Add(new SqlParameter("@dept" + i, dept));
-                    ppp.Add(new SqlParameter("@staffcode" + i, staffcode));
+                    parameters.Add(new SqlParameter("@name" + i, name));
+                    parameters.Add(new SqlParameter("@pwd" + i, UserHelper.HashPwd(staffcode, pwd)));
+                    parameters.Add(new SqlParameter("@dept" + i, dept));
+                    parameters.Add(new SqlParameter("@staffcode" + i, staffcode));
                 }
             }
 
             if (sql1 != "")
             {
-                DBHelper.Instance.ExeNonquery(sql1, ppp.ToArray());
+                DBHelper.Instance.ExeNonquery(sql1, parameters.ToArray());
                 Response.Redirect("Vote_Users_Lists.aspx");
             }
         }

@@ -65,7 +65,7 @@ namespace Vote.Vote
                 string sql = @" select id, username from vote_candidate   WITH(NOLOCK)  where sid=" + sid.ToString() + " order by orderid asc ";
 
 
-                DataSet ds = Common.Helper.GetCache(key, sql) as DataSet;
+                DataSet ds = Common.Helper.GetCache(key, sql);
 
 
                 staffs.DataSource = ds;
@@ -97,7 +97,7 @@ namespace Vote.Vote
             string sql = @" select * from vote_subject   WITH(NOLOCK)  where id=" + sid.ToString();
 
 
-            DataSet ds = Common.Helper.GetCache(key, sql) as DataSet;
+            DataSet ds = Common.Helper.GetCache(key, sql);
 
             DataRow dr = ds.Tables[0].Rows[0];
 
@@ -200,29 +200,29 @@ namespace Vote.Vote
         {
             string times = "0";
             string ulists = "";
-            string cookie_username = cookiepre + "_times_" + sid.ToString();
-            string cookie_username1 = cookiepre + "_ulists_" + sid.ToString();
+            string cookie_times = cookiepre + "_times_" + sid.ToString();
+            string cookie_ulists = cookiepre + "_ulists_" + sid.ToString();
 
-            #region 初始化时，设置cookie_username了的值  cookie_username1
-            if (Request.Cookies[cookie_username] == null)
+            #region 初始化时，设置cookie_times了的值  cookie_ulists
+            if (Request.Cookies[cookie_times] == null)
             {
-                Response.Cookies[cookie_username].Value = "0";
-                Response.Cookies[cookie_username].Expires = DateTime.Now.AddHours(double.Parse(time));
-                Response.Cookies[cookie_username].Path = "/";
+                Response.Cookies[cookie_times].Value = "0";
+                Response.Cookies[cookie_times].Expires = DateTime.Now.AddHours(double.Parse(time));
+                Response.Cookies[cookie_times].Path = "/";
             }
             else
             {
-                times = Request.Cookies[cookie_username].Value;
+                times = Request.Cookies[cookie_times].Value;
             }
-            if (Request.Cookies[cookie_username1] == null)
+            if (Request.Cookies[cookie_ulists] == null)
             {
-                Response.Cookies[cookie_username1].Value = "";
-                Response.Cookies[cookie_username1].Expires = DateTime.Now.AddDays(360);
-                Response.Cookies[cookie_username1].Path = "/";
+                Response.Cookies[cookie_ulists].Value = "";
+                Response.Cookies[cookie_ulists].Expires = DateTime.Now.AddDays(360);
+                Response.Cookies[cookie_ulists].Path = "/";
             }
             else
             {
-                ulists = Request.Cookies[cookie_username1].Value;
+                ulists = Request.Cookies[cookie_ulists].Value;
             }
 
 
@@ -240,8 +240,6 @@ namespace Vote.Vote
                 Helper.Result(this, "不在投票时间内");
                 return;
             }
-            string ip = HttpContext.Current.Request.UserHostAddress;
-
             int counts = int.Parse(hf_counts.Value);
             int maxperperson = int.Parse(hf_maxperson.Value);
             string voteby = hf_voteby.Value;
@@ -252,8 +250,8 @@ namespace Vote.Vote
                 case "cookie":
                     if (counts > 0)
                     {
-                        int counts1 = int.Parse(hf_cookie_times.Value);
-                        if (counts1 >= counts)
+                        int times = int.Parse(hf_cookie_times.Value);
+                        if (times >= counts)
                         {
                             Helper.Result(this, "在" + time + "小时内，该账户已经达到投票的限制，无法继续投票");
                             return;
@@ -361,8 +359,6 @@ namespace Vote.Vote
                     }
                 case "votebyusername":
                     {
-                        string key = txt_label1value.Text;
-
                         Session["staffcode"] = txt_label1value.Text;
                         Session["pwd"] = UserHelper.HashPwd(txt_label1value.Text, txt_label2value.Text);
                         userVoteCounts = int.Parse(DBHelper.Instance.ExeScalar(" select COUNT(*) from  vote_votingdetail with(nolock) where sid=" + sid.ToString() + " and candidateid=" + cnd_id + " and votekey='" + txt_label1value.Text.Replace("'", "''") + "'").ToString());
@@ -379,20 +375,20 @@ namespace Vote.Vote
                 case "cookie":
 
                     //保存cookie名字和值
-                    string cookie_username = cookiepre + "_times_" + sid.ToString();
-                    string cookie_username1 = cookiepre + "_ulists_" + sid.ToString();
+                    string cookie_times = cookiepre + "_times_" + sid.ToString();
+                    string cookie_ulists = cookiepre + "_ulists_" + sid.ToString();
 
-                    Response.Cookies[cookie_username].Value = (int.Parse(hf_cookie_times.Value) + 1).ToString();
-
-
-                    Response.Cookies[cookie_username].Expires = DateTime.Now.AddHours(double.Parse(time));
-                    Response.Cookies[cookie_username].Path = "/";
-
-                    Response.Cookies[cookie_username1].Value = hf_cookie_ulists.Value + "_" + staffs.SelectedItem.Value;
+                    Response.Cookies[cookie_times].Value = (int.Parse(hf_cookie_times.Value) + 1).ToString();
 
 
-                    Response.Cookies[cookie_username1].Expires = DateTime.Now.AddHours(double.Parse(time));
-                    Response.Cookies[cookie_username1].Path = "/";
+                    Response.Cookies[cookie_times].Expires = DateTime.Now.AddHours(double.Parse(time));
+                    Response.Cookies[cookie_times].Path = "/";
+
+                    Response.Cookies[cookie_ulists].Value = hf_cookie_ulists.Value + "_" + staffs.SelectedItem.Value;
+
+
+                    Response.Cookies[cookie_ulists].Expires = DateTime.Now.AddHours(double.Parse(time));
+                    Response.Cookies[cookie_ulists].Path = "/";
 
                     #region 统计信息
 

@@ -44,15 +44,15 @@ namespace Vote.Vote
             if (Request.QueryString["sid"] == null)
             {
 
-                object obj1 = DBHelper.Instance.ExeScalar("  select top 1 id from vote_subject  order by iscurrent desc, id desc   ");
-                if (obj1 == null)
+                object current = DBHelper.Instance.ExeScalar("  select top 1 id from vote_subject  order by iscurrent desc, id desc   ");
+                if (current == null)
                 {
 
                     poid = -1;
                 }
                 else
                 {
-                    poid = int.Parse(obj1.ToString());
+                    poid = int.Parse(current.ToString());
                 }
 
             }

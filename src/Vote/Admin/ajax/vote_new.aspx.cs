@@ -37,7 +37,7 @@ namespace Vote.Admin.ajax
 
             if (Request["t"] == "add")
             {
-                var ppp = new SqlParameter[]{
+                var parameters = new SqlParameter[]{
                  new SqlParameter("@votename",Request["votename"]),
                  new SqlParameter("@starttime",Request["starttime"]),
                  new SqlParameter("@endtime",Request["endtime"]),
@@ -54,13 +54,13 @@ namespace Vote.Admin.ajax
       votename,starttime,endtime,voteby,counts,law,maxperperson,theme, banner,banner2, isshowtitle) 
  values(@votename,@starttime,@endtime,@voteby,@counts,@law,@maxperperson, @theme, @banner, @banner2 , @isshowtitle) ";
 
-                DBHelper.Instance.ExeNonquery(sql, ppp);
+                DBHelper.Instance.ExeNonquery(sql, parameters);
 
             }
 
             if (Request["t"] == "update")
             {
-                var ppp = new SqlParameter[]{
+                var parameters = new SqlParameter[]{
                     new SqlParameter("@votename",Request["votename"]),
                  new SqlParameter("@starttime",Request["starttime"]),
                  new SqlParameter("@endtime",Request["endtime"]),
@@ -81,7 +81,7 @@ voteby=@voteby, counts=@counts, law=@law,
 maxperperson=@maxperperson, theme=@theme, 
 banner=@banner, isshowtitle=@isshowtitle, banner2=@banner2  where id=@id
 ";
-                DBHelper.Instance.ExeNonquery(sql, ppp);
+                DBHelper.Instance.ExeNonquery(sql, parameters);
 
                 string CacheKey = "vote_" + Request["id"];
                 Cache.Remove(CacheKey);
